@@ -1,0 +1,157 @@
+namespace LightMonitor.ViewModel
+{
+    partial class ModuleCustom
+    {
+        /// <summary> 
+        /// 必需的设计器变量。
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.TextBox textBoxQmax;
+        private System.Windows.Forms.Button buttonSetQmax;
+        private System.Windows.Forms.TextBox textBoxCycleNum;
+        private System.Windows.Forms.Button buttonSetCycleCount;
+        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.Button button1;
+
+        /// <summary> 
+        /// 清理所有正在使用的资源。
+        /// </summary>
+        /// <param name="disposing">如果应释放托管资源，为 true；否则为 false。</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region 组件设计器生成的代码
+        /// <summary> 
+        /// 设计器支持所需的方法 - 不要
+        /// 使用代码编辑器修改此方法的内容。
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.textBoxQmax = new System.Windows.Forms.TextBox();
+            this.buttonSetQmax = new System.Windows.Forms.Button();
+            this.textBoxCycleNum = new System.Windows.Forms.TextBox();
+            this.buttonSetCycleCount = new System.Windows.Forms.Button();
+            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.button1 = new System.Windows.Forms.Button();
+            this.SuspendLayout();
+            // 
+            // textBoxQmax
+            // 
+            this.textBoxQmax.BackColor = System.Drawing.Color.White;
+            this.textBoxQmax.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.textBoxQmax.ForeColor = System.Drawing.Color.Black;
+            this.textBoxQmax.Location = new System.Drawing.Point(97, 310);
+            this.textBoxQmax.Margin = new System.Windows.Forms.Padding(4);
+            this.textBoxQmax.Multiline = true;
+            this.textBoxQmax.Name = "textBoxQmax";
+            this.textBoxQmax.Size = new System.Drawing.Size(99, 27);
+            this.textBoxQmax.TabIndex = 21;
+            this.textBoxQmax.Text = "0";
+            this.textBoxQmax.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
+            this.textBoxQmax.Visible = false;
+            // 
+            // buttonSetQmax
+            // 
+            this.buttonSetQmax.AutoSize = true;
+            this.buttonSetQmax.BackColor = System.Drawing.Color.Transparent;
+            this.buttonSetQmax.FlatAppearance.BorderSize = 0;
+            this.buttonSetQmax.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.buttonSetQmax.ForeColor = System.Drawing.Color.Black;
+            this.buttonSetQmax.Location = new System.Drawing.Point(204, 310);
+            this.buttonSetQmax.Margin = new System.Windows.Forms.Padding(4);
+            this.buttonSetQmax.Name = "buttonSetQmax";
+            this.buttonSetQmax.Size = new System.Drawing.Size(104, 27);
+            this.buttonSetQmax.TabIndex = 20;
+            this.buttonSetQmax.Text = "Set Capacity";
+            this.buttonSetQmax.UseVisualStyleBackColor = false;
+            this.buttonSetQmax.Visible = false;
+            this.buttonSetQmax.Click += new System.EventHandler(this.buttonSetQmax_Click);
+            // 
+            // textBoxCycleNum
+            // 
+            this.textBoxCycleNum.BackColor = System.Drawing.Color.White;
+            this.textBoxCycleNum.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.textBoxCycleNum.ForeColor = System.Drawing.Color.Black;
+            this.textBoxCycleNum.Location = new System.Drawing.Point(82, 119);
+            this.textBoxCycleNum.Margin = new System.Windows.Forms.Padding(4);
+            this.textBoxCycleNum.Multiline = true;
+            this.textBoxCycleNum.Name = "textBoxCycleNum";
+            this.textBoxCycleNum.Size = new System.Drawing.Size(398, 27);
+            this.textBoxCycleNum.TabIndex = 27;
+            this.textBoxCycleNum.Text = "0";
+            this.textBoxCycleNum.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
+            // 
+            // buttonSetCycleCount
+            // 
+            this.buttonSetCycleCount.AutoSize = true;
+            this.buttonSetCycleCount.BackColor = System.Drawing.Color.Transparent;
+            this.buttonSetCycleCount.FlatAppearance.BorderSize = 0;
+            this.buttonSetCycleCount.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.buttonSetCycleCount.ForeColor = System.Drawing.Color.Black;
+            this.buttonSetCycleCount.Location = new System.Drawing.Point(509, 119);
+            this.buttonSetCycleCount.Margin = new System.Windows.Forms.Padding(4);
+            this.buttonSetCycleCount.Name = "buttonSetCycleCount";
+            this.buttonSetCycleCount.Size = new System.Drawing.Size(108, 27);
+            this.buttonSetCycleCount.TabIndex = 26;
+            this.buttonSetCycleCount.Text = "Set Cycle Count";
+            this.buttonSetCycleCount.UseVisualStyleBackColor = false;
+            this.buttonSetCycleCount.Click += new System.EventHandler(this.buttonSetCycleNum_Click);
+            // 
+            // textBox1
+            // 
+            this.textBox1.BackColor = System.Drawing.Color.White;
+            this.textBox1.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.textBox1.ForeColor = System.Drawing.Color.Black;
+            this.textBox1.Location = new System.Drawing.Point(82, 61);
+            this.textBox1.Margin = new System.Windows.Forms.Padding(4);
+            this.textBox1.Multiline = true;
+            this.textBox1.Name = "textBox1";
+            this.textBox1.Size = new System.Drawing.Size(398, 27);
+            this.textBox1.TabIndex = 29;
+            this.textBox1.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
+            // 
+            // button1
+            // 
+            this.button1.AutoSize = true;
+            this.button1.BackColor = System.Drawing.Color.Transparent;
+            this.button1.FlatAppearance.BorderSize = 0;
+            this.button1.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.button1.ForeColor = System.Drawing.Color.Black;
+            this.button1.Location = new System.Drawing.Point(509, 61);
+            this.button1.Margin = new System.Windows.Forms.Padding(4);
+            this.button1.Name = "button1";
+            this.button1.Size = new System.Drawing.Size(108, 27);
+            this.button1.TabIndex = 28;
+            this.button1.Text = "SetBarcode";
+            this.button1.UseVisualStyleBackColor = false;
+            this.button1.Click += new System.EventHandler(this.buttonBarcode_Click);
+            // 
+            // ModuleCustom
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 17F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BackColor = System.Drawing.Color.Transparent;
+            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.button1);
+            this.Controls.Add(this.textBoxCycleNum);
+            this.Controls.Add(this.buttonSetCycleCount);
+            this.Controls.Add(this.textBoxQmax);
+            this.Controls.Add(this.buttonSetQmax);
+            this.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.Margin = new System.Windows.Forms.Padding(4);
+            this.Name = "ModuleCustom";
+            this.Size = new System.Drawing.Size(727, 492);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
+    }
+}
