@@ -326,10 +326,9 @@ namespace BmsUpgrade
             canStruct = new CanStruct[receiveidNum];
             for (var i = 0; i < receiveidNum; i++)
             {
-                // The pointer is cast to int, which assumes a 32-bit process.
                 var obj =
                     (VCI_CAN_OBJ)
-                        Marshal.PtrToStructure(((IntPtr)((int)pt + i * Marshal.SizeOf(typeof(VCI_CAN_OBJ)))), typeof(VCI_CAN_OBJ));
+                        Marshal.PtrToStructure(((IntPtr)((long)pt + i * Marshal.SizeOf(typeof(VCI_CAN_OBJ)))), typeof(VCI_CAN_OBJ));
                 canStruct[i].Id = obj.ID;
                 canStruct[i].Data = obj.Data;
             }

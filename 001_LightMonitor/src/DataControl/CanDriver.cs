@@ -75,7 +75,7 @@ namespace LightMonitor.DataControl
                     // directions of a point-to-point pair can match the profile.
                     var tar7bit = (byte)(t.Id & 0x000000FF);
                     var source7bit = (byte)((t.Id & 0x0000FF00) >> 8);
-                    var p2P2 = (uint)(t.Id & 0XFFFF00FF) + 0x00000002 + (source7bit << 8) + tar7bit;
+                    var p2P2 = (uint)((t.Id & 0XFFFF0000) + 0x00000002 + (tar7bit << 8) + source7bit);
                     list.Add(new CanStruct()
                     {
                         Id = p2P2,
@@ -83,9 +83,9 @@ namespace LightMonitor.DataControl
                         Dlc = t.Dlc,
                         RemoteFrame = t.RemoteFrame
                     });
-                    // Every frame shares this same list; one frame that is not a debug frame
-                    // clears every frame stored so far.
-                    if (IsDebugId(t.Id) || IsDebugId(p2P2))
+                    // While a request waits (IsDebug) every frame is kept for it; otherwise one
+                    // frame that is not a debug frame clears every frame stored so far.
+                    if (IsDebug || IsDebugId(t.Id) || IsDebugId(p2P2))
                     {
                         lock (_obj)
                         {

@@ -30,7 +30,7 @@ namespace LightMonitor.DataControl
         /// <summary>
         ///     Hardware configuration reader
         /// </summary>
-        private readonly INIConfigHelper _configReader = new INIConfigHelper(AppDomain.CurrentDomain.BaseDirectory + "Config\\HardWare.ini");
+        private readonly INIConfigHelper _configReader = new INIConfigHelper(AppDomain.CurrentDomain.BaseDirectory + "Config/HardWare.ini");
 
         public byte BcuNum { get; set; }
 

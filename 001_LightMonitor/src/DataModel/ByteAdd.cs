@@ -8,8 +8,6 @@ using PowerAmp.Utility;
 
 namespace LightMonitor.DataModel
 {
-    public delegate void SaveMonitorData(string fileName, string firstLine, StringBuilder fileContext);
-
     /// <summary>
     /// Holds the system-level signals of one master unit and one Bmu for each slave module.
     /// </summary>
@@ -95,10 +93,8 @@ namespace LightMonitor.DataModel
                         );
                     });
                 Bmu.ForEach(p => p.Refresh(canStructs));
-                // isAlaysHaveData starts false and &= keeps it false, so every non-empty batch
-                // stamps _dtHaveData and the check below never fires here.
-                isAlaysHaveData &= isReceive;
-                if (!isAlaysHaveData)
+                // Only a batch that holds this unit's frames stamps _dtHaveData.
+                if (isReceive)
                     _dtHaveData = DateTime.Now;
                 if ((DateTime.Now - _dtHaveData).TotalMilliseconds > 3000)
                     Clear();
@@ -171,7 +167,7 @@ namespace LightMonitor.DataModel
                 Sb.Clear();
                 // Files go under a per-day folder as BCU{n}.csv, with the column names as the
                 // header line.
-                SaveMonitorData.Invoke($@"Save\{DateTime.Now:yyyy-MM-dd}\BCU{MasterNum}.csv",
+                SaveMonitorData.Invoke($@"Save/{DateTime.Now:yyyy-MM-dd}/BCU{MasterNum}.csv",
                     "DateTime," + NameStr(), sb);
             }
 
@@ -250,8 +246,7 @@ namespace LightMonitor.DataModel
                             }
                         );
                     });
-                isAlaysHaveData &= isReceive;
-                if (!isAlaysHaveData)
+                if (isReceive)
                     _dtHaveData = DateTime.Now;
                 if ((DateTime.Now - _dtHaveData).TotalMilliseconds > 3000)
                     Clear();
@@ -322,7 +317,7 @@ namespace LightMonitor.DataModel
                 var sb = new StringBuilder(tempString);
                 Sb.Clear();
                 // Each slave has its own file named by master and slave, like BCU1_BMU2.csv.
-                SaveMonitorData.Invoke($@"Save\{DateTime.Now:yyyy-MM-dd}\BCU{MasterNum}_BMU{SlaverNum}.csv", "DateTime,"+NameStr(), sb);
+                SaveMonitorData.Invoke($@"Save/{DateTime.Now:yyyy-MM-dd}/BCU{MasterNum}_BMU{SlaverNum}.csv", "DateTime,"+NameStr(), sb);
             }
         }
     }

@@ -31,7 +31,7 @@ namespace LightMonitor.ViewModel
 
         public List<Bms> BmsList { get; set; } = new List<Bms>();
 
-        private string _path = Application.StartupPath + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd");
+        private string _path = Application.StartupPath + "/log/" + DateTime.Now.ToString("yyyy-MM-dd");
 
         public DataMigration()
         {
@@ -159,7 +159,7 @@ namespace LightMonitor.ViewModel
                 // The export file is named after the project read from the controller, so two
                 // controllers with the same project name write to the same file, and the later
                 // export replaces the earlier one.
-                _jsonData.SerializeJson(saveInfos, Application.StartupPath + "\\log\\" + projName + ".json");
+                _jsonData.SerializeJson(saveInfos, Application.StartupPath + "/log/" + projName + ".json");
 
                 Print("Export succeeded,import to new bcu please." + Environment.NewLine);
                 MessageBox.Show("Export succeeded,import to new bcu please");
@@ -175,8 +175,8 @@ namespace LightMonitor.ViewModel
         {
             // The path is rebuilt on every call so that a session running past midnight writes to
             // the new day's folder.
-            _path = Application.StartupPath + "\\log\\" + DateTime.Now.ToString("yyyy-MM-dd");
-            string datapath = _path + "\\DataTransferLog.log";
+            _path = Application.StartupPath + "/log/" + DateTime.Now.ToString("yyyy-MM-dd");
+            string datapath = _path + "/DataTransferLog.log";
             if (!Directory.Exists(_path))
             {
                 Directory.CreateDirectory(_path);
@@ -673,10 +673,11 @@ namespace LightMonitor.ViewModel
             uint canId = 0x18880000;
             uint recCanId = 0x18A80000;
            
-            // This always returns true, even when the write fails; only the message box reports
-            // the failure. The check in WriteToBms therefore never stops the import.
-            if(!Write(cmd, canId, recCanId, 2000, packet)) 
+            if(!Write(cmd, canId, recCanId, 2000, packet))
+            {
                 MessageBox.Show("Clear all soc fail!", "Tips", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
             return true;
         }
 

@@ -1,8 +1,5 @@
-using BmsTool.Common;
 using BmsUpgrade;
 using LightMonitor.DataModel;
-using LightMonitor.HistoryAnalysis;
-using PowerAmp.Utility.Log;
 using System;
 using System.Collections.Generic;
 using System.Text;
