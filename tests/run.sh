@@ -12,7 +12,8 @@ fi
 log=$(mktemp)
 shim=$(mktemp --suffix=.so)
 gcc -shared -fPIC -o "$shim" tests/ptyshim.c -ldl || exit 1
-LD_PRELOAD="$shim" mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+LD_PRELOAD="$shim" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
     tests/LightMonitor.Tests/bin/Debug/net48/LightMonitor.Tests.dll -noshadow -parallel none "$@" | tee "$log"
 rc=${PIPESTATUS[0]}
 read total errors failed skipped < <(sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$log" | tail -1)

@@ -41,8 +41,6 @@ namespace LightMonitor.DataModel
 
         private DateTime _dtHaveData;
 
-        private bool isAlaysHaveData;
-
         public List<BmsInfo> Data => Dict.Values.ToList().SelectMany(p => p).ToList();
 
         public Bms(List<BmsInfo> bmsInfos, string masterBelong, string slaverBelong, uint masterNum, uint slaverNum)
@@ -211,8 +209,6 @@ namespace LightMonitor.DataModel
         public List<BmsInfo> Data => Dict.Values.ToList().SelectMany(p => p).ToList();
 
         private DateTime _dtHaveData;
-
-        private bool isAlaysHaveData;
 
         public Bmu(IEnumerable<BmsInfo> bmsInfos, uint masterNum, uint slaverNum, string belong)
         {
