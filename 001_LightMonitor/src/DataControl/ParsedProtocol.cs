@@ -665,9 +665,8 @@ namespace LightMonitor.DataControl
             ReadEeprom(6, _fFReadCmd, 0x188C0000, 0x18AC0000, ref data);
             if (data.Length < 6)
             {
-                // HistoryEvent.BeginInvoke throws if no handler is attached. It also runs handlers
-                // off the calling thread.
-                HistoryEvent.BeginInvoke(null, new HistoryEventArgs { Data = null, ReadFinish = true, ReadFail = true }, null, null);
+                // HistoryEvent.Invoke throws if no handler is attached.
+                HistoryEvent.Invoke(null, new HistoryEventArgs { Data = null, ReadFinish = true, ReadFail = true });
                 return;
             }
             // The 6 header bytes are reversed so that a big-endian count can be read with
@@ -691,7 +690,7 @@ namespace LightMonitor.DataControl
                     }
                     if (dataTmp.Length == 0)
                     {
-                        HistoryEvent.BeginInvoke(null, new HistoryEventArgs { Data = null, ReadFinish = true, ReadFail = true }, null, null);
+                        HistoryEvent.Invoke(null, new HistoryEventArgs { Data = null, ReadFinish = true, ReadFail = true });
                         return;
                     }
                     foreach (var info in debugInfo)
@@ -705,14 +704,14 @@ namespace LightMonitor.DataControl
                         catch (Exception e)
                         {
                             Log.WriteLog(e.ToString());
-                            HistoryEvent.BeginInvoke(null, new HistoryEventArgs { Data = null, ReadFinish = true, ReadFail = true }, null, null);
+                            HistoryEvent.Invoke(null, new HistoryEventArgs { Data = null, ReadFinish = true, ReadFail = true });
                             return;
                         }
                     }
-                    HistoryEvent.BeginInvoke(null, new HistoryEventArgs { Data = debugInfo, ReadFinish = false }, null, null);
+                    HistoryEvent.Invoke(null, new HistoryEventArgs { Data = debugInfo, ReadFinish = false });
                 }
             }
-            HistoryEvent.BeginInvoke(null, new HistoryEventArgs { Data = null, ReadFinish = true }, null, null);
+            HistoryEvent.Invoke(null, new HistoryEventArgs { Data = null, ReadFinish = true });
         }
     }
 }

@@ -55,7 +55,7 @@ namespace LightMonitor.ViewModel
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The Data list is refilled for every record, so its values
+        /// Runs on the reading thread. The Data list is refilled for every record, so its values
         /// are copied before marshalling to the UI thread.
         /// </summary>
         private void OnHistory(object sender, HistoryEventArgs e)
