@@ -58,7 +58,7 @@ namespace LightMonitor.Tests
             {
                 var calib = app.Form.Calibs[0];
                 App.Get<TextBox>(calib, "textBoxValue").Text = "1000";
-                App.Call(App.Get<Button>(calib, "buttonName"), "OnDoubleClick", EventArgs.Empty);
+                App.Click(App.Get<Button>(calib, "buttonName"));
                 Assert.Contains("Voltage Calib calibration succeeded: gain 100.0, offset 0.00", app.Log);
             }
         }

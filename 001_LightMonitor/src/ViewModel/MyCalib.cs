@@ -58,8 +58,8 @@ namespace LightMonitor.ViewModel
         {
             InitializeComponent();
             this.Bms = bmsInfo;
-            // Only this constructor wires double-click to CalibButtonClick.
-            this.buttonName.DoubleClick += new System.EventHandler((sender,e) =>
+            // Only this constructor wires a click to CalibButtonClick.
+            this.buttonName.Click += new System.EventHandler((sender,e) =>
             {
                 CalibButtonClick?.Invoke(this,e);
             });
