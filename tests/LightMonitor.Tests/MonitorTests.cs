@@ -23,14 +23,22 @@ namespace LightMonitor.Tests
                 Assert.Equal(new[] { "52.0", "-12.5", "85.0", "80.0", "100.0", "12", "1234.5", "1205.8", "HV_OUTPUT" },
                     app.Form.Os.BmsList[0].Data.Select(p => p.Value));
                 Assert.Equal(new object[] { "3300", "3280", "25", "23" }, Enumerable.Range(0, 4).Select(i => grid.Rows[i].Cells[0].Value));
+            }
+        }
 
-                // A double-click on a reading moves the panel into a FormPop; closing it puts it back.
+        [Fact]
+        public void DoubleClickingAReadingPopsItsPanelOutAndClosingPutsItBack()
+        {
+            using (var app = new App())
+            {
+                var status = app.Form.Statuses[0];
+                var panel = status.LabelStatuses[0].Parent;
                 App.Call(status.LabelStatuses[0].labelValue, "OnDoubleClick", EventArgs.Empty);
                 var pop = Application.OpenForms.OfType<FormPop>().Single();
-                Assert.Empty(status.Controls);
+                Assert.Same(pop, panel.Parent);
                 pop.Close();
                 app.Pump(100);
-                Assert.Single(status.Controls);
+                Assert.Same(status, panel.Parent);
             }
         }
 
