@@ -78,6 +78,7 @@ namespace BmsUpgrade
             {
                 ControlCan.VCI_CloseDevice(_deviceType, DeviceIndex);
                 _isOpen = false;
+                _isStarted = false;
             }
             else
             {
@@ -103,6 +104,7 @@ namespace BmsUpgrade
                 {
                     if (ConnectUSBCANEU() != 1)
                     {
+                        ControlCan.VCI_CloseDevice(_deviceType, DeviceIndex);
                         return false;
                     };
                 }
@@ -112,9 +114,15 @@ namespace BmsUpgrade
                 if (ret != 1)
                 {
                     PrintError("Init CAN fail!");
+                    ControlCan.VCI_CloseDevice(_deviceType, DeviceIndex);
                     return false;
                 }
                 _isOpen = Start();
+                if (!_isOpen)
+                {
+                    ControlCan.VCI_CloseDevice(_deviceType, DeviceIndex);
+                    return false;
+                }
 
             }
             return true;
@@ -176,6 +184,8 @@ namespace BmsUpgrade
             DeviceIndex = deviceIndex;
             CanIndex = canIndex;
             BaudRate = baudRate;
+            // Open reads the device from Parameter, so the arguments are written there.
+            Parameter = string.Join(".", deviceType, deviceIndex, canIndex, baudRate);
             _requestClose = false;
             return Open();
         }

@@ -40,5 +40,25 @@ namespace LightMonitor.Tests
                 SpinWait.SpinUntil(() => zlg == null || !zlg.IsOpen, 2000);
             }
         }
+
+        [Fact]
+        public void ZlgCanOpensFromItsArgumentsAndAgainAfterASecondOpenClosedIt()
+        {
+            var zlg = new ZlgCan();
+            Assert.True(zlg.Open(Device.VCI_USBCAN2, 0, 0, Baud.BaudRate_500K));
+            Assert.True(zlg.Open());
+            Assert.False(zlg.IsOpen);
+            Assert.True(zlg.Open());
+            try
+            {
+                Assert.True(zlg.Write(new CanStruct { Id = 0x18710000, Data = new byte[8] }));
+            }
+            finally
+            {
+                zlg.Close();
+                SpinWait.SpinUntil(() => !zlg.IsOpen, 2000);
+                Stubs.SimulatedBms.ClearReceived();
+            }
+        }
     }
 }
