@@ -94,9 +94,10 @@ namespace LightMonitor.DataControl
                     }
                     else
                     {
-                        // This clear runs without the lock, unlike the add above and the read in
-                        // ReadDebug.
-                        _debug.Clear();
+                        lock (_obj)
+                        {
+                            _debug.Clear();
+                        }
                     }
                 }
             }
@@ -132,7 +133,10 @@ namespace LightMonitor.DataControl
 
         public void Clear()
         {
-            _debug.Clear();
+            lock (_obj)
+            {
+                _debug.Clear();
+            }
         }
     }
 }

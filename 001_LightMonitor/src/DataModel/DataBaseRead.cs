@@ -41,12 +41,13 @@ namespace LightMonitor.DataModel
             // changing the path takes effect on the next read.
             string connStr = "Provider = Microsoft.Jet.OLEDB.4.0; Data Source = " + DataBasePath +
                              ";Jet OLEDB:Database Password=<DATABASE_PASSWORD>";
-            OleDbConnection connect = new OleDbConnection(connStr);
+            using OleDbConnection connect = new OleDbConnection(connStr);
             // The adapter is given the connection string, not the opened connection, so it opens a
             // connection of its own for Fill.
-            OleDbDataAdapter oda = new OleDbDataAdapter("Select * from " + QuoteTableName(DisplayTableName) + " order by Num", connStr);
+            using OleDbDataAdapter oda = new OleDbDataAdapter("Select * from " + QuoteTableName(DisplayTableName) + " order by Num", connStr);
             DataTable dt = new DataTable();
-            // If Open or Fill throws, Close is skipped and the connection is left open.
+            // If Fill throws, Close is skipped, but the connection and the adapter are still
+            // disposed when the method is left.
             connect.Open();
             oda.Fill(dt);
             connect.Close();
@@ -57,8 +58,8 @@ namespace LightMonitor.DataModel
         {
             string connStr = "Provider = Microsoft.Jet.OLEDB.4.0; Data Source = " + DataBasePath +
                              ";Jet OLEDB:Database Password=<DATABASE_PASSWORD>";
-            OleDbConnection connect = new OleDbConnection(connStr);
-            OleDbDataAdapter oda = new OleDbDataAdapter("Select * from " + QuoteTableName(DebugTableName) + " order by Num", connStr);
+            using OleDbConnection connect = new OleDbConnection(connStr);
+            using OleDbDataAdapter oda = new OleDbDataAdapter("Select * from " + QuoteTableName(DebugTableName) + " order by Num", connStr);
             DataTable dt = new DataTable();
             connect.Open();
             oda.Fill(dt);
@@ -74,7 +75,7 @@ namespace LightMonitor.DataModel
         {
             string connStr = "Provider = Microsoft.Jet.OLEDB.4.0; Data Source = " + DataBasePath +
                              ";Jet OLEDB:Database Password=<DATABASE_PASSWORD>";
-            OleDbConnection connect = new OleDbConnection(connStr);
+            using OleDbConnection connect = new OleDbConnection(connStr);
             connect.Open();
             // The restriction array filters the schema to user tables only, leaving out system
             // tables and views.

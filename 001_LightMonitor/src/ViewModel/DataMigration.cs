@@ -590,14 +590,14 @@ namespace LightMonitor.ViewModel
             var cans = new BmsUpgrade.CanStruct[0];
 
             //请求
-            var rv = Request(BuildWriteRequest(packet, cmd, canId), 1000, recCanId, 1, ref cans);
+            var rv = Request(BuildWriteRequest(packet, cmd, canId), timeOut, recCanId, 1, ref cans);
             if (!rv) return false;
             // The response byte is checked at index 2 after the request frame but at index 1 after
             // the data frame. Both must equal 0x01 for the write to count as accepted.
             if (cans[0].Data[2] != 0x01) return false;
 
             //写数据
-            rv = Request(BuildWriteData(packet, canId), 1000, recCanId, 1, ref cans);
+            rv = Request(BuildWriteData(packet, canId), timeOut, recCanId, 1, ref cans);
             if (!rv) return false;
             if (cans[0].Data[1] != 0x01) return false;
             return true;

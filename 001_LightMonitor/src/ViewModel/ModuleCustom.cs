@@ -23,7 +23,7 @@ namespace LightMonitor.ViewModel
         {
             CanStruct[] recs = new CanStruct[0];
             // Each request waits for exactly one reply on the receive ID.
-            bool result = Protocol.Request(BuildWriteRequest(packet, cmd, canId), 1000,
+            bool result = Protocol.Request(BuildWriteRequest(packet, cmd, canId), timeOut,
                  recCanId, 1, ref recs);
             if (!result)
                 return false;
@@ -32,7 +32,7 @@ namespace LightMonitor.ViewModel
             if (recs[0].Data[2] != 1)
                 return false;
 
-            result = Protocol.Request(BuildWriteData(packet, canId), 1000, recCanId, 1, ref recs);
+            result = Protocol.Request(BuildWriteData(packet, canId), timeOut, recCanId, 1, ref recs);
             if (!result)
                 return false;
 

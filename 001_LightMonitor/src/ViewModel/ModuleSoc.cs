@@ -37,7 +37,7 @@ namespace LightMonitor.ViewModel
         private bool Write(ushort cmd, uint canId, uint recCanId, int timeOut, byte[] packet)
         {
             CanStruct[] response = new CanStruct[0];
-            bool success = Request(BuildWriteRequest(packet, cmd, canId), 1000, recCanId, 1, ref response);
+            bool success = Request(BuildWriteRequest(packet, cmd, canId), timeOut, recCanId, 1, ref response);
             if (!success)
             {
                 return false;
@@ -47,7 +47,7 @@ namespace LightMonitor.ViewModel
             {
                 return false;
             }
-            success = Request(BuildWriteData(packet, canId), 1000, recCanId, 1, ref response);
+            success = Request(BuildWriteData(packet, canId), timeOut, recCanId, 1, ref response);
             if (!success)
             {
                 return false;

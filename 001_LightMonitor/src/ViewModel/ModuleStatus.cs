@@ -35,6 +35,7 @@ namespace LightMonitor.ViewModel
         public void CreateControls(List<BmsInfo> bmsInfo)
         {
             flowLayoutPanel1.Controls.Clear();
+            LabelStatuses.ForEach(p => p.Dispose());
             LabelStatuses.Clear();
             TData = bmsInfo;
             foreach (var info in TData)
