@@ -23,6 +23,16 @@ namespace LightMonitor.Tests
                 App.Click(group.buttonRead);
                 Assert.Contains("Read ProtectParam1 succeeded", app.Log);
                 Assert.Equal(new object[] { "3400", "3500", "3000", "2400" }, Enumerable.Range(0, 4).Select(i => group.dataGridView1.Rows[i].Cells[1].Value));
+
+                // A value that does not pack sends nothing: a number, or a date as ProductInfo shows it
+                // before it is read.
+                group.dataGridView1.Rows[1].Cells[1].Value = "abc";
+                App.Click(group.buttonWrite);
+                Assert.Contains("Data input error", app.Boxes);
+                Assert.Contains("Write ProtectParam1 failed", app.Log);
+                Assert.Equal(new byte[] { 0x0D, 0x48, 0x0D, 0xAC, 0x0B, 0xB8, 0x09, 0x60 }, App.Peek(0x87, 0x180, 8));
+                App.Click(app.Form.Debugs["ProductInfo"].buttonWrite);
+                Assert.Contains("Write ProductInfo failed", app.Log);
             }
         }
 

@@ -15,6 +15,7 @@ namespace LightMonitor.Tests
         [Fact]
         public void ThePasswordIsRefusedAndExportImportWorkBehindIt()
         {
+            var blocks = Enumerable.Range(0, 0x380).Select(i => (byte)(i * 7 + 1)).ToArray();
             using (var app = new App())
             {
                 var migration = app.Form.Migration;
@@ -27,7 +28,6 @@ namespace LightMonitor.Tests
                 // Behind the check: the old BCU's blocks go to JSON, then onto a cleared BCU.
                 Assert.NotEqual(System.IntPtr.Zero, migration.Handle);
                 App.Put(0x8B, 8, Encoding.ASCII.GetBytes("514100000011"));
-                var blocks = Enumerable.Range(0, 0x380).Select(i => (byte)(i * 7 + 1)).ToArray();
                 Encoding.ASCII.GetBytes("PRJ-TEST".PadRight(38, '\0')).CopyTo(blocks, 0x80 + 16);
                 App.Put(0x87, 0, blocks);
                 Run(app, migration, "Export");
@@ -35,7 +35,13 @@ namespace LightMonitor.Tests
                 var saved = JsonConvert.DeserializeObject<SaveInfo[]>(File.ReadAllText(Path.Combine(Application.StartupPath, "log", "PRJ-TEST.json")));
                 Assert.Equal(13, saved.Length);
                 Assert.Equal("85.0", saved.Single(p => p.Name == "USOC").Value);
+            }
 
+            // After a restart, Import writes the file that the export left.
+            using (var app = new App())
+            {
+                var migration = app.Form.Migration;
+                Assert.NotEqual(System.IntPtr.Zero, migration.Handle);
                 App.Put(0x87, 0, new byte[0x380]);
                 App.Put(0x88, 0, new byte[16]);
                 Run(app, migration, "Import");

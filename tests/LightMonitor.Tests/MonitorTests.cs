@@ -23,6 +23,20 @@ namespace LightMonitor.Tests
                 Assert.Equal(new[] { "52.0", "-12.5", "85.0", "80.0", "100.0", "12", "1234.5", "1205.8", "HV_OUTPUT" },
                     app.Form.Os.BmsList[0].Data.Select(p => p.Value));
                 Assert.Equal(new object[] { "3300", "3280", "25", "23" }, Enumerable.Range(0, 4).Select(i => grid.Rows[i].Cells[0].Value));
+
+                // A read that throws does not stop the refresh.
+                var os = app.Form.Os;
+                var read = os._reqNewCanData;
+                var failed = false;
+                os._reqNewCanData = () =>
+                {
+                    if (failed) return read();
+                    failed = true;
+                    throw new IOException("adapter lost");
+                };
+                Assert.True(app.WaitFor(() => failed));
+                os.BmsList[0].Clear();
+                Assert.True(app.WaitFor(() => os.BmsList[0].Data[0].Value == "52.0"));
             }
         }
 
@@ -52,7 +66,8 @@ namespace LightMonitor.Tests
                 app.Form.Os.Stop();
                 var dir = Path.Combine(App.Dir, "Save", DateTime.Now.ToString("yyyy-MM-dd"));
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
-                for (var i = 0; i < 2000 && !File.Exists(Path.Combine(dir, "BCU0_BMU1.csv")); i++)
+                var saves = 0;
+                for (; saves < 2000 && !File.Exists(Path.Combine(dir, "BCU0_BMU1.csv")); saves++)
                     bms.Save();
                 var bcu = File.ReadAllLines(Path.Combine(dir, "BCU0.csv"));
                 Assert.Equal("DateTime,Total Voltage,Current,USOC,ASOC,Qmax,Cycle_Count,Total_In_Capacity,Total_Out_Capacity,Run Mode", bcu[0]);
@@ -60,6 +75,15 @@ namespace LightMonitor.Tests
                 var bmu = File.ReadAllLines(Path.Combine(dir, "BCU0_BMU1.csv"));
                 Assert.Equal("DateTime,Cell Volt Max,Cell Volt Min,Temp Max,Temp Min", bmu[0]);
                 Assert.EndsWith(",3296,3272,26,22", bmu[1]);
+
+                // Rows due while another program holds the file are kept for the next write, and
+                // closing writes every row still buffered.
+                var path = Path.Combine(dir, "BCU0.csv");
+                using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    for (var i = 0; i < 200; i++)
+                        bms.Save();
+                app.Form.Close();
+                Assert.Equal(1 + saves + 200 + 1, File.ReadAllLines(path).Length);
             }
         }
 

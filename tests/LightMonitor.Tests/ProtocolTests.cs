@@ -36,6 +36,7 @@ namespace LightMonitor.Tests
             Assert.Equal("-12.5", ParsedProtocol.ParsedByte(new byte[] { 0xFF, 0x83 }, new BmsInfo { DataType = "INT16", BitLength = 16, Factor = 0.1, Decimal = 1 }));
             Assert.Equal("V1.2.3", ParsedProtocol.ParsedByte(new byte[] { 0x12, 0x03 }, new BmsInfo { DataType = "VXXX" }));
             Assert.Equal("FAULT", ParsedProtocol.ParsedByte(new byte[] { 5 }, new BmsInfo { DataType = "RUNMODE", BitLength = 8 }));
+            Assert.Equal("A", ParsedProtocol.ParsedByte(new byte[] { 0xA0 }, new BmsInfo { DataType = "HEX", BitLength = 4 }));
         }
     }
 }

@@ -34,10 +34,11 @@ namespace LightMonitor.Tests
                 Assert.Equal("Telletec", Encoding.ASCII.GetString(App.Peek(0x8B, 27, 8)));
                 Assert.Equal("ABCDEFGHIJKL2405060123XY", Encoding.ASCII.GetString(App.Peek(0x8B, 43, 24)));
 
+                App.Put(0x80, 4, 0, 0, 0x55);
                 App.Get<TextBox>(app.Form.Custom, "textBoxCycleNum").Text = "300";
                 App.Click(App.Get<Button>(app.Form.Custom, "buttonSetCycleCount"));
                 Assert.Contains("Set CycleNum Succeed", app.Boxes);
-                Assert.Equal(new byte[] { 0x02, 0x80, 0, 0, 0, 0x01, 0x2C }, App.Peek(0x80, 4, 7));
+                Assert.Equal(new byte[] { 0x02, 0x80, 0x55, 0, 0, 0x01, 0x2C }, App.Peek(0x80, 4, 7));
             }
         }
     }

@@ -136,7 +136,7 @@ namespace LightMonitor.DataControl
                 case "HEX":
                     // The hex string is padded and then cut to BitLength/4 digits. With BitLength
                     // under 4 that is zero digits, so an empty string is returned.
-                    return (longValue.ToString("X2").PadLeft(canProfile.BitLength/4, '0').ToUpper().Substring(0, canProfile.BitLength/4));
+                    return (longValue.ToString("X").PadLeft(canProfile.BitLength/4, '0').ToUpper().Substring(0, canProfile.BitLength/4));
                 case "BOOL":
                     return (Math.Round((longValue + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 case "COLOR":
@@ -244,11 +244,11 @@ namespace LightMonitor.DataControl
                         break;
                     case "DATE":
                         // The input is year/month/day. The year becomes an offset from 2000 and a
-                        // zero byte is appended. If fewer than three parts are given, packing
-                        // stops and only the last raw byte array is returned.
+                        // zero byte is appended. Fewer than three parts throw, as a bad DATETIME
+                        // does, so no packet is sent.
                         var date = element.Value.Split('/').ToList().Select(int.Parse).ToList();
                         if (date.Count < 3)
-                            return byteArr;
+                            throw new FormatException("Date input error");
                         date[0] -= 2000;
                         values.AddRange(date.Select(p => (byte)p));
                         values.Add(0);
@@ -276,8 +276,8 @@ namespace LightMonitor.DataControl
                         catch (Exception)
                         {
                             MessageBox.Show("Date input error", "tips", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            // Unlike the other cases, a bad date rethrows after the message box,
-                            // so the caller gets an exception instead of a partial packet.
+                            // A bad value rethrows after the message box, here and in the cases
+                            // below, so the caller gets an exception instead of a partial packet.
                             throw;
                         }
                         break;
@@ -291,6 +291,7 @@ namespace LightMonitor.DataControl
                         catch (Exception)
                         {
                             MessageBox.Show("Version input error", "tips", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            throw;
                         }
                         break;
                     case "VXXXX":
@@ -306,6 +307,7 @@ namespace LightMonitor.DataControl
                         catch (Exception)
                         {
                             MessageBox.Show("Version input error", "tips", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            throw;
                         }
                         break;
                     case "IP":
@@ -321,6 +323,7 @@ namespace LightMonitor.DataControl
                         catch (Exception)
                         {
                             MessageBox.Show("IP input error", "tips", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            throw;
                         }
                         break;
                     default:
@@ -339,6 +342,7 @@ namespace LightMonitor.DataControl
                         catch (Exception)
                         {
                             MessageBox.Show("Data input error", "tips", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            throw;
                         }
                         break;
                 }

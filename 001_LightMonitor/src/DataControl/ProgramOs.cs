@@ -51,19 +51,18 @@ namespace LightMonitor.DataControl
             // The handler unhooks itself while it runs so that overlapping elapsed events skip the
             // refresh instead of running it twice at once.
             _timer1.Elapsed -= Timer_Elapsed1;
-            // Any exception here, before the try, leaves the handler unhooked, and refresh then
-            // stops for good.
-            var canStructs = _reqNewCanData();
-            printLog($"canStructs.Length   {canStructs.Length}");
             try
             {
+                var canStructs = _reqNewCanData();
+                printLog($"canStructs.Length   {canStructs.Length}");
                 BmsList.ForEach(p => p.Refresh(canStructs));  // 送刷新显示
             }
             catch (System.Exception)
             {
 
             }
-            // The handler is reattached only after a full pass, which resumes the 50 ms refresh.
+            // The handler is reattached after every pass, failed or not, which resumes the 50 ms
+            // refresh.
             _timer1.Elapsed += Timer_Elapsed1;                              // 重新绑定定时调用
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -36,6 +37,8 @@ namespace LightMonitor.DataControl
         public StringBuilder SaveDataBuilder { get; set; } = new StringBuilder();
 
         private readonly ReaderWriterLockSlim _saveDataWriteLock = new ReaderWriterLockSlim();
+
+        private readonly Dictionary<string, StringBuilder> _unwritten = new Dictionary<string, StringBuilder>();
         /// <summary>
         /// Appends sb to the file at path, writing titie as the first line only when the file does
         /// not exist yet.
@@ -69,8 +72,9 @@ namespace LightMonitor.DataControl
         }
         private void Close(string path, StringBuilder sb) //字符操作
         {
-            // When another process holds the file, nothing is written and the text is dropped
-            // without any error.
+            // Text kept while another process held the file goes out first, and text that cannot
+            // be written now is kept for the next save to the same file.
+            if (_unwritten.TryGetValue(path, out var kept)) sb.Insert(0, kept.ToString());
             if (IsFileInUse(path) == false)   //文件没被占用
             {
                 FileStream fs = new FileStream(path, FileMode.Append, FileAccess.Write);
@@ -80,7 +84,9 @@ namespace LightMonitor.DataControl
                 fs.Close();
                 // This clears only the local builder; the caller's sb is left unchanged.
                 sb.Clear();
+                _unwritten.Remove(path);
             }
+            else _unwritten[path] = sb;
         }
 
         /// <summary>

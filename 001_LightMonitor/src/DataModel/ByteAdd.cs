@@ -147,16 +147,16 @@ namespace LightMonitor.DataModel
             return string.Join(",", dataList);
         }
 
-        public void Save()
+        public void Save(bool flush = false)
         {
             if (ToString() != "")
             {
                 Sb.AppendLine($"{DateTime.Now:HH:mm:ss},{this}");
             }
 
-            // Buffered rows are written only once they reach 10240 characters; anything smaller
-            // stays in memory.
-            if (Sb.Length >= 1024 * 10)
+            // Buffered rows are written once they reach 10240 characters, or all of them when
+            // flush is set, as on closing.
+            if (Sb.Length >= 1024 * 10 || flush && Sb.Length > 0)
             {
                 // The buffer is copied and cleared before the write so the delegate gets a
                 // snapshot.
@@ -169,7 +169,7 @@ namespace LightMonitor.DataModel
                     "DateTime," + NameStr(), sb);
             }
 
-            this.Bmu.ForEach(p => p.Save());
+            this.Bmu.ForEach(p => p.Save(flush));
         }
 
         public void Clear()
@@ -300,14 +300,14 @@ namespace LightMonitor.DataModel
             Data.ForEach(p => p.Value = "0");
         }
 
-        public void Save()
+        public void Save(bool flush = false)
         {
             if (ToString() != "")
             {
                 Sb.AppendLine($"{DateTime.Now:HH:mm:ss},{this}");
             }
 
-            if (Sb.Length >= 1024 * 10)
+            if (Sb.Length >= 1024 * 10 || flush && Sb.Length > 0)
             {
                 var tempString = Sb.ToString();
                 var sb = new StringBuilder(tempString);

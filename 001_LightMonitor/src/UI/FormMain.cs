@@ -62,6 +62,7 @@ namespace LightMonitor.UI
             {
                 _refreshTimer.Stop();
                 Os.Stop();
+                Os.BmsList.ForEach(p => p.Save(true));
                 Protocol.Close();
             };
         }
@@ -124,7 +125,12 @@ namespace LightMonitor.UI
                     pair.Value.DebugSendMessage += (s, list) => Print("IO control " + Result(Protocol.WriteIoControl(list,
                         list.Select(p => byte.TryParse(p.Value, out var b) ? b : (byte)0).ToList())));
                 else
-                    pair.Value.DebugSendMessage += (s, list) => Print($"Write {pair.Key} " + Result(Protocol.WriteDebug(list)));
+                    pair.Value.DebugSendMessage += (s, list) =>
+                    {
+                        // A value that does not pack throws, and nothing is sent.
+                        try { Print($"Write {pair.Key} " + Result(Protocol.WriteDebug(list))); }
+                        catch (Exception) { Print($"Write {pair.Key} " + Result(false)); }
+                    };
                 AddPage(tabDebug, pair.Key, pair.Value);
             }
             var calibPanel = new FlowLayoutPanel { AutoScroll = true };

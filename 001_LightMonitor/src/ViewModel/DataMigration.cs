@@ -89,10 +89,16 @@ namespace LightMonitor.ViewModel
                 if (!ReadProductNum()) return;
                 Print("Product number check ok");
                 Print("Writting information, wait 20s please...");
-                // Import writes whatever the last successful Export in this session stored in
-                // _saveInfos. The JSON file is not read back here, so restarting the tool between
-                // export and import leaves the list empty. An empty list reports success after
-                // only clearing SOC.
+                // Import writes whatever the last successful Export stored in _saveInfos. After a
+                // restart, that is the JSON file the last export wrote, the newest in the log
+                // folder; with none there, nothing is written.
+                if (_saveInfos.Count == 0)
+                {
+                    var file = new DirectoryInfo(Application.StartupPath + "/log").GetFiles("*.json")
+                        .OrderBy(p => p.LastWriteTime).LastOrDefault();
+                    if (file == null) throw new FileNotFoundException("No exported file in " + Application.StartupPath + "/log");
+                    _saveInfos = _jsonData.DeserializeJson(file.FullName);
+                }
                 WriteToBms(_saveInfos);
             }
             catch (Exception ex)

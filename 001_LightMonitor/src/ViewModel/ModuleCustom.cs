@@ -110,10 +110,10 @@ namespace LightMonitor.ViewModel
             byte[] packet = BitConverter.GetBytes(cylceNumSwap);
             bool result = Write(0x07, 0x18800000, 0x18A00000, 2000, packet);
             // A second write with command 0x04 sends the value 640 as two high-first bytes. The
-            // message below shows only the result of this second write.
-            uint dmf = Helper.ReverseBytes16(640);
+            // message below shows success only when both writes succeeded.
+            ushort dmf = Helper.ReverseBytes16(640);
             packet = BitConverter.GetBytes(dmf);
-            result = Write(0x04, 0x18800000, 0x18A00000, 2000, packet);
+            result &= Write(0x04, 0x18800000, 0x18A00000, 2000, packet);
             string info = result ? "Succeed" : "failed";
             MessageBox.Show("Set CycleNum " + info);
         }
