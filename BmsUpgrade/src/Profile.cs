@@ -11,7 +11,7 @@ namespace BmsUpgrade
         public string CombineMode { get; set; }
         public string Name { get; set; }
         public int RetryTimes { get; set; } = 3;
-        public int timeout { get; set; } = 1000;
+        public int Timeout { get; set; } = 1000;
         public byte[] ShortData { get; set; } = new byte[0];
         public byte[] LongData { get; set; } = new byte[0];
         public bool IsReceive { get; set; } = true;

@@ -7,7 +7,7 @@ namespace BmsUpgrade
 {
     /// <summary>
     /// Drives the firmware update state machine over CAN. Each step is a Profile stored in
-    /// _profileInfo, which Query and BuildMassage read and write, so steps must run one at a time.
+    /// _profileInfo, which Query and BuildMessage read and write, so steps must run one at a time.
     /// </summary>
     public class ProtocolMBmu
     {
@@ -50,7 +50,7 @@ namespace BmsUpgrade
         /// little-endian Cmd plus ShortData, zero-padded or cut to 8. "3": header with Cmd,
         /// RepeatFlag, 3-byte sum of LongData and PackageNum. "2" and "4" send LongData unchanged.
         /// </summary>
-        private byte[] BuildMassage()
+        private byte[] BuildMessage()
         {
             uint verifyCode;
 
@@ -88,8 +88,7 @@ namespace BmsUpgrade
                     verifyCode = 0;
                     _profileInfo.ShortData = new byte[3];
 
-                    var tmpData = Array.FindAll(_profileInfo.LongData, new Predicate<byte>((x) => true));
-                    foreach (var i in tmpData)
+                    foreach (var i in _profileInfo.LongData)
                     {
                         verifyCode += i;
                     }
@@ -157,7 +156,7 @@ namespace BmsUpgrade
                         CombineMode = "1",
                         Name = "Enter upgrade mode",
                         RetryTimes = 100,
-                        timeout = 500
+                        Timeout = 500
                     },
                     new Profile
                     {
@@ -215,7 +214,7 @@ namespace BmsUpgrade
                         Cmd = 4,
                         CombineMode = "1",
                         Name = "Erase flash",
-                        timeout = 10000
+                        Timeout = 10000
                     }
                 };
 
@@ -298,7 +297,7 @@ namespace BmsUpgrade
             byte ack = 0;
             if (info.IsDisplay)
                 SendInfo?.Invoke(_profileInfo.Name ?? "");
-            Query(_profileInfo.Id, BuildMassage());
+            Query(_profileInfo.Id, BuildMessage());
 
             // Non-short-circuit &, so both sides are always evaluated; harmless here since neither
             // has side effects.
@@ -323,7 +322,7 @@ namespace BmsUpgrade
             byte ack = 0;
             if (info.IsDisplay)
                 SendInfo?.Invoke(_profileInfo.Name ?? "");
-            Query(_profileInfo.Id, BuildMassage());
+            Query(_profileInfo.Id, BuildMessage());
 
             if (_profileInfo.CombineMode == "4" & _profileInfo.RepeatFlag == 1)
             {
@@ -372,7 +371,7 @@ namespace BmsUpgrade
                 }
                 if (StopSign) throw new Exception("Click Stop button!");
                 var tBegin = DateTime.Now;
-                while ((DateTime.Now - tBegin).TotalMilliseconds < _profileInfo.timeout)
+                while ((DateTime.Now - tBegin).TotalMilliseconds < _profileInfo.Timeout)
                 {
                     if (StopSign) throw new Exception("Click Stop button!");
                     var data1 = new CanStruct[0];

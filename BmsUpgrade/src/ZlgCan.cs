@@ -12,7 +12,7 @@ namespace BmsUpgrade
     /// </summary>
     public class ZlgCan : ICAN
     {
-        #region Private Filed
+        #region Private Field
         private uint _deviceType;
         private bool _isOpen;
         private bool _isStarted;
@@ -106,7 +106,7 @@ namespace BmsUpgrade
                     {
                         ControlCan.VCI_CloseDevice(_deviceType, DeviceIndex);
                         return false;
-                    };
+                    }
                 }
 
                 //初始化CAN通信
@@ -204,7 +204,7 @@ namespace BmsUpgrade
                     {
                         if ((!_readRunning) && (!_writeRunning))
                         {
-                            var status = ControlCan.VCI_CloseDevice(_deviceType, DeviceIndex);
+                            ControlCan.VCI_CloseDevice(_deviceType, DeviceIndex);
                             _isOpen = false;
                             _isStarted = false;
                             _requestClose = false;
@@ -325,16 +325,16 @@ namespace BmsUpgrade
             if (_requestClose)
                 return false;
             _readRunning = true;
-            var receiveidNum = ControlCan.VCI_GetReceiveNum(_deviceType, DeviceIndex, CanIndex); //接收到报文数
-            if (receiveidNum == 0)
+            var receivedNum = ControlCan.VCI_GetReceiveNum(_deviceType, DeviceIndex, CanIndex); //接收到报文数
+            if (receivedNum == 0)
             {
                 _readRunning = false;
                 return false;
             }
             var pt = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(VCI_CAN_OBJ)) * 50); //分配非托管内存块
-            receiveidNum = ControlCan.VCI_Receive(_deviceType, DeviceIndex, CanIndex, pt, 50, 100); //超时时间设置为100ms
-            canStruct = new CanStruct[receiveidNum];
-            for (var i = 0; i < receiveidNum; i++)
+            receivedNum = ControlCan.VCI_Receive(_deviceType, DeviceIndex, CanIndex, pt, 50, 100); //超时时间设置为100ms
+            canStruct = new CanStruct[receivedNum];
+            for (var i = 0; i < receivedNum; i++)
             {
                 var obj =
                     (VCI_CAN_OBJ)
