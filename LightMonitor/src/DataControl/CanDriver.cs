@@ -15,14 +15,14 @@ namespace LightMonitor.DataControl
         public bool IsDebug;
         public Action<string> PrintLog;
         public Func<uint, bool> IsDebugId;
-        private readonly object _obj;
+        private readonly object _debugLock;
         public ICAN CAN;
 
 
         public CanDriver()
         {
             _debug = new List<CanStruct>();
-            _obj = new object();
+            _debugLock = new object();
         }
 
         private readonly List<CanStruct> _debug;
@@ -48,8 +48,7 @@ namespace LightMonitor.DataControl
         public bool Write(CanStruct[] send)
         {
             // Stops sending at the first failed frame, since && skips later writes.
-            var result = send.Aggregate(true, (current, item) => current && Write(item));
-            return result;
+            return send.Aggregate(true, (current, item) => current && Write(item));
         }
 
         public bool Write(CanStruct send)
@@ -87,14 +86,14 @@ namespace LightMonitor.DataControl
                     // frame that is not a debug frame clears every frame stored so far.
                     if (IsDebug || IsDebugId(t.Id) || IsDebugId(p2P2))
                     {
-                        lock (_obj)
+                        lock (_debugLock)
                         {
                             _debug.Add(t);
                         }
                     }
                     else
                     {
-                        lock (_obj)
+                        lock (_debugLock)
                         {
                             _debug.Clear();
                         }
@@ -115,7 +114,7 @@ namespace LightMonitor.DataControl
             receive = new CanStruct[] { };
             try
             {
-                lock (_obj)
+                lock (_debugLock)
                 {
                     // Returns false when nothing is buffered; the buffer is copied, not drained,
                     // so the same frames come back until cleared.
@@ -133,7 +132,7 @@ namespace LightMonitor.DataControl
 
         public void Clear()
         {
-            lock (_obj)
+            lock (_debugLock)
             {
                 _debug.Clear();
             }

@@ -14,12 +14,12 @@ namespace LightMonitor.DataControl
 				/// Carries one value of type T from one form to another; t is readonly and has no
 				/// setter.
 				/// </summary>
-				public class BsEventAgs<T> : EventArgs
+				public class BsEventArgs<T> : EventArgs
 				{
 						public readonly T t;
 				}
 
-				public delegate void BsHandler<T>(object obj, BsEventAgs<T> e);
+				public delegate void BsHandler<T>(object obj, BsEventArgs<T> e);
 				#endregion
 
 				/// <summary>
@@ -38,12 +38,12 @@ namespace LightMonitor.DataControl
 								userControlDic.Add(group.Key, new Dictionary<int, ModuleListGrid>());
 
 								//模块
-								foreach (var moudule in group.Value)
+								foreach (var module in group.Value)
 								{
 										//一个模块中的总电压和max，min模块
 										List<List<BmsInfo>> tList = new List<List<BmsInfo>>();
 										//类型
-										foreach (var type in moudule.Value)
+										foreach (var type in module.Value)
 										{
 												//模块中每种类型中的max，min等模块（其实就是每种类型下的一个子模块）
 												List<BmsInfo> tList2 = new List<BmsInfo>();
@@ -61,9 +61,9 @@ namespace LightMonitor.DataControl
 												tList.Add(tList2);
 										}
 										//加载一个控件，传入各个模块中的数据
-										userControlDic[group.Key].Add(moudule.Key, new ModuleListGrid(tList)
+										userControlDic[group.Key].Add(module.Key, new ModuleListGrid(tList)
 										{
-												TableName = string.Format("rack{0}", moudule.Key)
+												TableName = string.Format("rack{0}", module.Key)
 										});
 								}
 						}
@@ -82,12 +82,12 @@ namespace LightMonitor.DataControl
 						foreach (var group in data)
 						{
 								//模块
-								foreach (var moudule in group.Value)
+								foreach (var module in group.Value)
 								{
 										//一个模块中的总电压和max，min模块
 										List<List<BmsInfo>> tList = new List<List<BmsInfo>>();
 										//类型
-										foreach (var type in moudule.Value)
+										foreach (var type in module.Value)
 										{
 												//模块中每种类型中的max，min等模块（其实就是每种类型下的一个子模块）
 												List<BmsInfo> tList2 = new List<BmsInfo>();
@@ -106,9 +106,9 @@ namespace LightMonitor.DataControl
 												// the one used by CreateSecond.
 												tList.Add(tList2);
 												//给界面传值
-												userControlDic[group.Key][moudule.Key].TData = tList;
+												userControlDic[group.Key][module.Key].TData = tList;
 												//刷新界面
-												userControlDic[group.Key][moudule.Key].RefreshData();
+												userControlDic[group.Key][module.Key].RefreshData();
 										}
 								}
 						}

@@ -118,17 +118,17 @@ namespace LightMonitor.DataControl
                 case "INT8":
                     // The cast keeps only the low 8 bits and reads them as signed, so an extracted
                     // 0xFF becomes -1 before Offset and Factor are applied.
-                    sbyte intVaue = (sbyte) longValue;
-                    return Math.Round((intVaue + canProfile.Offset)*canProfile.Factor,canProfile.Decimal,MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
+                    sbyte int8Value = (sbyte) longValue;
+                    return Math.Round((int8Value + canProfile.Offset)*canProfile.Factor,canProfile.Decimal,MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
                 case "INT16":
-                    short intValue = (short) longValue;
-                    return Math.Round((intValue + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
+                    short int16Value = (short) longValue;
+                    return Math.Round((int16Value + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
                 case "INT32":
-                    int intValue2 = (int)longValue;
-                    return Math.Round((intValue2 + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
+                    int int32Value = (int)longValue;
+                    return Math.Round((int32Value + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
                 case "INT64":
-                    long intValue3 = (long)longValue;
-                    return Math.Round((intValue3 + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
+                    long int64Value = (long)longValue;
+                    return Math.Round((int64Value + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
                 case "UINT":
                     return Math.Round((longValue + canProfile.Offset) * canProfile.Factor, canProfile.Decimal, MidpointRounding.AwayFromZero).ToString(string.Format("F{0}", canProfile.Decimal), System.Globalization.CultureInfo.InvariantCulture);
                 case "ASCII":
@@ -260,7 +260,7 @@ namespace LightMonitor.DataControl
                             byte year = (byte)(int.Parse(datetime[0]) - 2000);
                             byte month = byte.Parse(datetime[1]);
                             var day =  (datetime[2]).Split(' ');
-                            var date_temp = byte.Parse(day[0]);
+                            var dayOfMonth = byte.Parse(day[0]);
                             var time = day[1].Split(':');
                             byte hour = byte.Parse(time[0]);
                             byte minute = byte.Parse(time[1]);
@@ -269,7 +269,7 @@ namespace LightMonitor.DataControl
                             // bits 1..0, day 5 bits and hour bit 4. This is the inverse of the
                             // DATETIME decode.
                             values.Add((byte)(((year & 0x3f) << 2) | ((month & 0x0c) >> 2)));
-                            values.Add((byte)(((month&0x03) << 6) | ((date_temp &0x1f) << 1)|((hour &0x10)>>4)));
+                            values.Add((byte)(((month&0x03) << 6) | ((dayOfMonth &0x1f) << 1)|((hour &0x10)>>4)));
                             values.Add((byte)(((hour & 0x0f) << 4) | ((minute & 0x3c) >> 2)));
                             values.Add((byte)(((minute & 0x03) << 6) | (second & 0x3f)));
                         }
@@ -363,8 +363,7 @@ namespace LightMonitor.DataControl
                     byteList.AddRange(values);
                 }
             }
-            var packets = byteList.ToArray();
-            return packets;
+            return byteList.ToArray();
         }
 
         public bool WriteDebug(BmsInfo debug)
@@ -480,7 +479,7 @@ namespace LightMonitor.DataControl
             if (!start | getData.Length < 1) return false;
             if (getData[0].Data[2] != 1) return false;
             var write = Request(BuildWriteData(data, canId), 3000, recCanId, 1, ref getData);
-            return (write & getData[0].Data[1] == 1) ? true : false;
+            return write & getData[0].Data[1] == 1;
         }
 
         public bool ReadEeprom(int count, ushort cmd, uint sendCanId, uint recCanId, ref byte[] bytes)
@@ -514,8 +513,7 @@ namespace LightMonitor.DataControl
             arr[5] = (byte)(checksum);
             arr[6] = (byte)((cmd & 0xFF00) >> 8); // hex
             arr[7] = (byte)(cmd);    // hex
-            var msg = new CanStruct { Id = canId, Data = arr };
-            return msg;
+            return new CanStruct { Id = canId, Data = arr };
         }
 
         private CanStruct BuildReadRequest(int count, ushort cmd, uint canId)
@@ -526,8 +524,7 @@ namespace LightMonitor.DataControl
             arr[2] = (byte)count;
             arr[3] = (byte)((cmd & 0xFF00) >> 8); // hex
             arr[4] = (byte)cmd;    // hex
-            var msg = new CanStruct { Id = canId, Data = arr };
-            return msg;
+            return new CanStruct { Id = canId, Data = arr };
         }
 
         private CanStruct[] BuildWriteData(byte[] packet, uint canId)
@@ -663,10 +660,10 @@ namespace LightMonitor.DataControl
             var productInfo = moduleHistory.Dict["ProductInfo"];
             ReadDebug(ref bcuInfo);
             ReadDebug(ref productInfo);
-            const ushort _fFReadCmd = 0x2780;
-            const ushort cmdReadCmd = 0x2800;
+            const ushort queueHeaderReadCmd = 0x2780;
+            const ushort recordReadCmd = 0x2800;
             var data = new byte[] { };
-            ReadEeprom(6, _fFReadCmd, 0x188C0000, 0x18AC0000, ref data);
+            ReadEeprom(6, queueHeaderReadCmd, 0x188C0000, 0x18AC0000, ref data);
             if (data.Length < 6)
             {
                 // HistoryEvent.Invoke throws if no handler is attached.
@@ -683,27 +680,27 @@ namespace LightMonitor.DataControl
             {
                 for (var i = 0; i < 8; i++)
                 {
-                    var dataTmp = new byte[] { };
+                    var record = new byte[] { };
                     for (var k = 0; k < 3; k++)
                     {
                         Thread.Sleep(10);
-                        // The record address is cmdReadCmd + (8*j + i) * 128. The ushort cast
+                        // The record address is recordReadCmd + (8*j + i) * 128. The ushort cast
                         // wraps for large indexes. Each record gets up to 3 tries.
-                        ReadEeprom(128, (ushort)(cmdReadCmd + ((8 * j) + i) * 128), debugInfo[0].CanId, debugInfo[0].RecCanId, ref dataTmp);
-                        if (dataTmp.Length != 0) break;
+                        ReadEeprom(128, (ushort)(recordReadCmd + ((8 * j) + i) * 128), debugInfo[0].CanId, debugInfo[0].RecCanId, ref record);
+                        if (record.Length != 0) break;
                     }
-                    if (dataTmp.Length == 0)
+                    if (record.Length == 0)
                     {
                         HistoryEvent.Invoke(null, new HistoryEventArgs { Data = null, ReadFinish = true, ReadFail = true });
                         return;
                     }
                     foreach (var info in debugInfo)
                     {
-                        var tmp1 = new byte[info.ByteLength];
+                        var fieldBytes = new byte[info.ByteLength];
                         try
                         {
-                            Array.Copy(dataTmp, info.StartByte, tmp1, 0, info.ByteLength);
-                            info.Value = ParsedByte(tmp1, info);
+                            Array.Copy(record, info.StartByte, fieldBytes, 0, info.ByteLength);
+                            info.Value = ParsedByte(fieldBytes, info);
                         }
                         catch (Exception e)
                         {

@@ -13,8 +13,8 @@ namespace LightMonitor.DataControl
     /// </summary>
     class ProgramOs
     {
-        private readonly Timer _timer1;
-        private readonly Timer _timer2;
+        private readonly Timer _refreshTimer;
+        private readonly Timer _saveTimer;
         public PrintLog printLog;
         private int _num;
         public event SendCommStatus SendStatus;
@@ -23,34 +23,34 @@ namespace LightMonitor.DataControl
         public ReqNewCanData _reqNewCanData;
         public ProgramOs()
         {
-            _timer1 = new Timer
+            _refreshTimer = new Timer
             {
                 Interval = 50,
             };
-            _timer1.Elapsed += Timer_Elapsed1; // 定时调用
-            _timer2 = new Timer
+            _refreshTimer.Elapsed += RefreshTimer_Elapsed; // 定时调用
+            _saveTimer = new Timer
             {
                 Interval = 1000,
             };
-            _timer2.Elapsed += Timer_Elapsed2; // 定时调用
+            _saveTimer.Elapsed += SaveTimer_Elapsed; // 定时调用
         }
 
         public void Stop()
         {
-            _timer1.Stop();
-            _timer2.Stop();
+            _refreshTimer.Stop();
+            _saveTimer.Stop();
         }
         public void Start()
         {
-            _timer1.Start();
-            _timer2.Start();
+            _refreshTimer.Start();
+            _saveTimer.Start();
         }
 
-        private void Timer_Elapsed1(object send, ElapsedEventArgs e)
+        private void RefreshTimer_Elapsed(object send, ElapsedEventArgs e)
         {
             // The handler unhooks itself while it runs so that overlapping elapsed events skip the
             // refresh instead of running it twice at once.
-            _timer1.Elapsed -= Timer_Elapsed1;
+            _refreshTimer.Elapsed -= RefreshTimer_Elapsed;
             try
             {
                 var canStructs = _reqNewCanData();
@@ -63,10 +63,10 @@ namespace LightMonitor.DataControl
             }
             // The handler is reattached after every pass, failed or not, which resumes the 50 ms
             // refresh.
-            _timer1.Elapsed += Timer_Elapsed1;                              // 重新绑定定时调用
+            _refreshTimer.Elapsed += RefreshTimer_Elapsed;                              // 重新绑定定时调用
         }
 
-        private void Timer_Elapsed2(object send, ElapsedEventArgs e)
+        private void SaveTimer_Elapsed(object send, ElapsedEventArgs e)
         {
             try
             {

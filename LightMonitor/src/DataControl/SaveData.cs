@@ -40,10 +40,10 @@ namespace LightMonitor.DataControl
 
         private readonly Dictionary<string, StringBuilder> _unwritten = new Dictionary<string, StringBuilder>();
         /// <summary>
-        /// Appends sb to the file at path, writing titie as the first line only when the file does
+        /// Appends sb to the file at path, writing title as the first line only when the file does
         /// not exist yet.
         /// </summary>
-        public void Save(string path, string titie, StringBuilder sb)
+        public void Save(string path, string title, StringBuilder sb)
         {
             StringBuilder builder = new StringBuilder();
             // GetDirectoryName returns null for a root path, so a bare drive like "C:\" is
@@ -63,14 +63,14 @@ namespace LightMonitor.DataControl
             {
                 // Close releases the handle right away so the later append can open the file.
                 File.Create(path).Close();
-                builder.AppendLine(titie);           //记录标题
+                builder.AppendLine(title);           //记录标题
             }
             // The title and the data go out in one write, so a new file never holds data without
             // its title line.
             builder.Append(sb.ToString());
-            Close(path, builder);
+            Append(path, builder);
         }
-        private void Close(string path, StringBuilder sb) //字符操作
+        private void Append(string path, StringBuilder sb) //字符操作
         {
             // Text kept while another process held the file goes out first, and text that cannot
             // be written now is kept for the next save to the same file.
