@@ -111,7 +111,7 @@ namespace LightMonitor.DataModel
         {
             // Only listed fields are copied, so Cmd, ByteOrder, Comm and the flags fall back to
             // their defaults.
-            var pConvert = new BmsInfo()
+            return new BmsInfo()
             {
                 CanId = ExChangeId(data.CanId),
                 MasterNum = (int)MasterNum,
@@ -130,7 +130,6 @@ namespace LightMonitor.DataModel
                 BitLength = data.BitLength,
                 Offset = data.Offset,
             };
-            return pConvert;
         }
 
         public override string ToString()
@@ -160,8 +159,7 @@ namespace LightMonitor.DataModel
             {
                 // The buffer is copied and cleared before the write so the delegate gets a
                 // snapshot.
-                var tempString = Sb.ToString();
-                var sb = new StringBuilder(tempString);
+                var sb = new StringBuilder(Sb.ToString());
                 Sb.Clear();
                 // Files go under a per-day folder as BCU{n}.csv, with the column names as the
                 // header line.
@@ -259,7 +257,7 @@ namespace LightMonitor.DataModel
 
         public BmsInfo ExChangeBmsInfo(BmsInfo data)
         {
-            var pConvert = new BmsInfo()
+            return new BmsInfo()
             {
                 CanId = ExChangeId(data.CanId),
                 MasterNum = (int)MasterNum,
@@ -279,7 +277,6 @@ namespace LightMonitor.DataModel
                 SlaverNum = (int)SlaverNum,
                 Offset = data.Offset,
             };
-            return pConvert;
         }
 
         public override string ToString()
@@ -309,8 +306,7 @@ namespace LightMonitor.DataModel
 
             if (Sb.Length >= 1024 * 10 || flush && Sb.Length > 0)
             {
-                var tempString = Sb.ToString();
-                var sb = new StringBuilder(tempString);
+                var sb = new StringBuilder(Sb.ToString());
                 Sb.Clear();
                 // Each slave has its own file named by master and slave, like BCU1_BMU2.csv.
                 SaveMonitorData.Invoke($@"Save/{DateTime.Now:yyyy-MM-dd}/BCU{MasterNum}_BMU{SlaverNum}.csv", "DateTime,"+NameStr(), sb);

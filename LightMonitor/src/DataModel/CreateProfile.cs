@@ -21,13 +21,11 @@ namespace LightMonitor.DataModel
             try
             {
                 //生成数据信息
-                var list = new List<BmsInfo>();
                 // The profile is JSON text in a file with a .dll name; it is read as UTF-8 and any
                 // parse or read failure shows a box and then rethrows.
-                var encryptBytes = File.ReadAllBytes("Displayer.dll"); //返回byte[]
-                var str = System.Text.Encoding.UTF8.GetString(encryptBytes);
-                list = JsonConvert.DeserializeObject<List<BmsInfo>>(str);
-                return list;
+                var profileBytes = File.ReadAllBytes("Displayer.dll"); //返回byte[]
+                var str = System.Text.Encoding.UTF8.GetString(profileBytes);
+                return JsonConvert.DeserializeObject<List<BmsInfo>>(str);
             }
             catch (Exception ex)
             {
@@ -40,13 +38,11 @@ namespace LightMonitor.DataModel
         private List<BmsInfo> ReadDebugDataBaseToProfile()
         {
             //生成数据信息
-            var list = new List<BmsInfo>();
             // Unlike the display profile, a missing or malformed debug profile throws straight to
             // the caller with no message box.
-            var encryptBytes = File.ReadAllBytes("Debug.dll"); //返回byte[]
-            var str = System.Text.Encoding.UTF8.GetString(encryptBytes);
-            list = JsonConvert.DeserializeObject<List<BmsInfo>>(str);
-            return list;
+            var profileBytes = File.ReadAllBytes("Debug.dll"); //返回byte[]
+            var str = System.Text.Encoding.UTF8.GetString(profileBytes);
+            return JsonConvert.DeserializeObject<List<BmsInfo>>(str);
         }
 
         /// <summary>
@@ -73,8 +69,7 @@ namespace LightMonitor.DataModel
             var dtBmsInfo = ReadDebugDataBaseToProfile();
 
             //生成数据信息
-            var list = dtBmsInfo.GroupBy(p => p.Function).ToDictionary(x => x.Key, y => y.ToList());
-            data = list;
+            data = dtBmsInfo.GroupBy(p => p.Function).ToDictionary(x => x.Key, y => y.ToList());
         }
 
         /// <summary>
@@ -105,8 +100,8 @@ namespace LightMonitor.DataModel
                 // On a parse failure a box is shown but execution goes on with temp at zero, so
                 // the result is false.
                 if (!byte.TryParse(data, out temp)) MessageBox.Show("Change " + data + " to bool error!");
-                bool as2 = (temp == 1);
-                result = (T)Convert.ChangeType(as2, typeof(T));
+                bool isOne = (temp == 1);
+                result = (T)Convert.ChangeType(isOne, typeof(T));
             }
 
             if (typeof(T) == typeof(float))
@@ -162,8 +157,8 @@ namespace LightMonitor.DataModel
                     MessageBox.Show("Change " + data + " to CommType error!");
                 // Any integer is cast, so a number with no named CommType member still passes
                 // through unchecked.
-                var enmu = (CommType)temp;
-                result = (T)Convert.ChangeType(enmu, typeof(T));
+                var commType = (CommType)temp;
+                result = (T)Convert.ChangeType(commType, typeof(T));
             }
 
             // A type not listed above falls through and returns default(T).
