@@ -20,10 +20,10 @@ namespace LightMonitor.Tests
             {
                 var migration = app.Form.Migration;
                 Assert.True(app.WaitFor(() => app.Form.Os.BmsList[0].Data[2].Value == "85.0"));
-                App.Get<TextBox>(migration, "textBox1").Text = "123456";
+                App.Get<TextBox>(migration, "textBoxPassword").Text = "123456";
                 App.Click(App.Get<Button>(migration, "buttonOk"));
                 Assert.Contains("Password error!", app.Boxes);
-                Assert.False(App.Get<Panel>(migration, "panel1").Visible);
+                Assert.False(App.Get<Panel>(migration, "panelOperation").Visible);
 
                 // Behind the check: the old BCU's blocks go to JSON, then onto a cleared BCU.
                 Assert.NotEqual(System.IntPtr.Zero, migration.Handle);

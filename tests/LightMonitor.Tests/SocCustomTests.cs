@@ -26,8 +26,8 @@ namespace LightMonitor.Tests
             using (var app = new App())
             {
                 App.Put(0x8B, 0, new byte[80]);
-                App.Get<TextBox>(app.Form.Custom, "textBox1").Text = "ABCDEFGHIJKL2405060123XY";
-                App.Click(App.Get<Button>(app.Form.Custom, "button1"));
+                App.Get<TextBox>(app.Form.Custom, "textBoxBarcode").Text = "ABCDEFGHIJKL2405060123XY";
+                App.Click(App.Get<Button>(app.Form.Custom, "buttonBarcode"));
                 Assert.Contains("Set Barcode Succeed", app.Boxes);
                 Assert.Equal(new byte[] { 24, 5, 6, 0, 0, 0, 0x01, 0x23 }, App.Peek(0x8B, 0, 8));
                 Assert.Equal(new byte[] { 0, 16, 0, 0x02, 0x9D, 0x02, 0x00 }, App.Peek(0x8B, 20, 7));

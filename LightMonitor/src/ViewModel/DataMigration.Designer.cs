@@ -17,25 +17,25 @@ namespace LightMonitor.ViewModel
 
         private void InitializeComponent()
         {
-            this.label1 = new System.Windows.Forms.Label();
+            this.labelPassword = new System.Windows.Forms.Label();
             this.buttonImport = new System.Windows.Forms.Button();
             this.buttonExport = new System.Windows.Forms.Button();
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.panelOperation = new System.Windows.Forms.Panel();
             this.textBoxLog = new System.Windows.Forms.TextBox();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.textBoxPassword = new System.Windows.Forms.TextBox();
             this.buttonOk = new System.Windows.Forms.Button();
-            this.panel1.SuspendLayout();
+            this.panelOperation.SuspendLayout();
             this.SuspendLayout();
             // 
-            // label1
+            // labelPassword
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(126, 64);
-            this.label1.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(67, 17);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "Password:";
+            this.labelPassword.AutoSize = true;
+            this.labelPassword.Location = new System.Drawing.Point(126, 64);
+            this.labelPassword.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
+            this.labelPassword.Name = "labelPassword";
+            this.labelPassword.Size = new System.Drawing.Size(67, 17);
+            this.labelPassword.TabIndex = 0;
+            this.labelPassword.Text = "Password:";
             // 
             // buttonImport
             // 
@@ -61,19 +61,19 @@ namespace LightMonitor.ViewModel
             this.buttonExport.UseVisualStyleBackColor = true;
             this.buttonExport.Click += new System.EventHandler(this.buttonExport_Click);
             // 
-            // panel1
+            // panelOperation
             // 
-            this.panel1.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.panelOperation.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.panel1.Controls.Add(this.textBoxLog);
-            this.panel1.Controls.Add(this.buttonExport);
-            this.panel1.Controls.Add(this.buttonImport);
-            this.panel1.Location = new System.Drawing.Point(129, 110);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(662, 305);
-            this.panel1.TabIndex = 5;
-            this.panel1.Visible = false;
+            this.panelOperation.Controls.Add(this.textBoxLog);
+            this.panelOperation.Controls.Add(this.buttonExport);
+            this.panelOperation.Controls.Add(this.buttonImport);
+            this.panelOperation.Location = new System.Drawing.Point(129, 110);
+            this.panelOperation.Name = "panelOperation";
+            this.panelOperation.Size = new System.Drawing.Size(662, 305);
+            this.panelOperation.TabIndex = 5;
+            this.panelOperation.Visible = false;
             // 
             // textBoxLog
             // 
@@ -90,14 +90,14 @@ namespace LightMonitor.ViewModel
             this.textBoxLog.Size = new System.Drawing.Size(482, 290);
             this.textBoxLog.TabIndex = 5;
             // 
-            // textBox1
+            // textBoxPassword
             // 
-            this.textBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.textBoxPassword.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.textBox1.Location = new System.Drawing.Point(208, 61);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(411, 23);
-            this.textBox1.TabIndex = 6;
+            this.textBoxPassword.Location = new System.Drawing.Point(208, 61);
+            this.textBoxPassword.Name = "textBoxPassword";
+            this.textBoxPassword.Size = new System.Drawing.Size(411, 23);
+            this.textBoxPassword.TabIndex = 6;
             // 
             // buttonOk
             // 
@@ -116,15 +116,15 @@ namespace LightMonitor.ViewModel
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.Transparent;
             this.Controls.Add(this.buttonOk);
-            this.Controls.Add(this.textBox1);
-            this.Controls.Add(this.panel1);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.textBoxPassword);
+            this.Controls.Add(this.panelOperation);
+            this.Controls.Add(this.labelPassword);
             this.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             this.Margin = new System.Windows.Forms.Padding(4);
             this.Name = "DataMigration";
             this.Size = new System.Drawing.Size(830, 474);
-            this.panel1.ResumeLayout(false);
-            this.panel1.PerformLayout();
+            this.panelOperation.ResumeLayout(false);
+            this.panelOperation.PerformLayout();
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -132,11 +132,11 @@ namespace LightMonitor.ViewModel
 
         #endregion
 
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label labelPassword;
         private System.Windows.Forms.Button buttonImport;
         private System.Windows.Forms.Button buttonExport;
-        private System.Windows.Forms.Panel panel1;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.Panel panelOperation;
+        private System.Windows.Forms.TextBox textBoxPassword;
         private System.Windows.Forms.Button buttonOk;
         private System.Windows.Forms.TextBox textBoxLog;
     }

@@ -21,7 +21,7 @@ namespace LightMonitor.ViewModel
 
         public DebugReadMessage DebugReadMessage;
 
-        public RequestDelegata Request;
+        public RequestDelegate Request;
 
         private readonly JsonData _jsonData = new JsonData(null, null);
 
@@ -45,23 +45,23 @@ namespace LightMonitor.ViewModel
         /// <param name="e"></param>
         private void buttonOk_Click(object sender, EventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(textBox1.Text))
+            if (string.IsNullOrWhiteSpace(textBoxPassword.Text))
             {
                 MessageBox.Show("Password is whiteSpace!");
             }
             else
             {
                 PowerAmp.Utility.DateEncrypt dateEncrypt = new PowerAmp.Utility.DateEncrypt();
-                if (!dateEncrypt.Check(textBox1.Text))
+                if (!dateEncrypt.Check(textBoxPassword.Text))
                 {
                     MessageBox.Show("Password error!");
                     // The panel holding Export and Import is shown only after the password passes
                     // the check, and a wrong password hides it again.
-                    panel1.Visible = false;
+                    panelOperation.Visible = false;
                 }
                 else
                 {
-                    panel1.Visible = true;
+                    panelOperation.Visible = true;
                 }
             }
         }
@@ -155,13 +155,13 @@ namespace LightMonitor.ViewModel
                 // leaves the previous export in place for Import.
                 _saveInfos = saveInfos;
 
-                byte[] btyes = new byte[38];
+                byte[] projectNameBytes = new byte[38];
 
                 // Block 1 (BatteryInfo) holds the project name as 38 ASCII bytes from offset 16.
                 // Offsets 16 to 53 lie inside the 0x80-byte block. Trailing NULs are trimmed so
                 // the name can serve as the JSON file name.
-                Array.Copy(saveInfos[1].ByteValue, 16, btyes, 0, 38);
-                string projName = Encoding.ASCII.GetString(btyes).TrimEnd('\0');
+                Array.Copy(saveInfos[1].ByteValue, 16, projectNameBytes, 0, 38);
+                string projName = Encoding.ASCII.GetString(projectNameBytes).TrimEnd('\0');
                 // The export file is named after the project read from the controller, so two
                 // controllers with the same project name write to the same file, and the later
                 // export replaces the earlier one.
@@ -211,7 +211,7 @@ namespace LightMonitor.ViewModel
         private bool ReadInfo(ReadInfoParam infoParam, ref byte[] data)
         {
             if (infoParam == null) return false;
-            var ints = new List<byte>();
+            var bytes = new List<byte>();
             // Times must be at least 1. At 0 the loop does not run and data becomes an empty array
             // while the method still returns true.
             for (int i = 0; i < infoParam.Times; i++)
@@ -223,30 +223,30 @@ namespace LightMonitor.ViewModel
                 if (!ReadEeprom(infoParam.Count, cmd, infoParam.SendCanId, infoParam.RecCanId,
                     ref recBytes))
                     return false;
-                ints.AddRange(recBytes);
+                bytes.AddRange(recBytes);
             }
-            data = ints.ToArray();
+            data = bytes.ToArray();
             return true;
         }
 
         /// <summary>
         /// 将字节数组写到下位机
         /// </summary>
-        /// <param name="InfoParam"></param>
+        /// <param name="infoParam"></param>
         /// <returns></returns>
-        private bool WriteInfo(WriteInfoParam InfoParam)
+        private bool WriteInfo(WriteInfoParam infoParam)
         {
-            if (InfoParam == null) return false;
-            for (int i = 0; i < InfoParam.Times; i++)
+            if (infoParam == null) return false;
+            for (int i = 0; i < infoParam.Times; i++)
             {
-                ushort cmd = (ushort)(InfoParam.Cmd + i * InfoParam.Count);
+                ushort cmd = (ushort)(infoParam.Cmd + i * infoParam.Count);
 
-                byte[] info = new byte[InfoParam.Count];
+                byte[] info = new byte[infoParam.Count];
                 // Bytes must hold at least Times * Count bytes, or Array.Copy throws. A block
                 // loaded with fewer than 0x80 bytes fails here.
-                Array.Copy(InfoParam.Bytes, i * InfoParam.Count, info, 0, InfoParam.Count);
+                Array.Copy(infoParam.Bytes, i * infoParam.Count, info, 0, infoParam.Count);
 
-                if (!WriteEeprom(info, InfoParam.SendCanId, cmd, InfoParam.RecCanId))
+                if (!WriteEeprom(info, infoParam.SendCanId, cmd, infoParam.RecCanId))
                     return false;
             }
             return true;
@@ -352,7 +352,7 @@ namespace LightMonitor.ViewModel
             return data;
         }
 
-        private bool ReadONewInfo(ref List<SaveInfo> saveInfos)
+        private bool ReadNewInfo(ref List<SaveInfo> saveInfos)
         {
             List<ReadInfoParam> infoParams = new List<ReadInfoParam>()
             {
@@ -627,12 +627,11 @@ namespace LightMonitor.ViewModel
             requestData[6] = (byte)((cmd & 0xFF00) >> 8);//起始地址高字节
             requestData[7] = (byte)(cmd);//起始地址低字节
 
-            var canStruct = new BmsUpgrade.CanStruct
+            return new BmsUpgrade.CanStruct
             {
                 Id = canId,
                 Data = requestData
             };
-            return canStruct;
         }
 
         private BmsUpgrade.CanStruct BuildWriteData(byte[] packet, uint canId)

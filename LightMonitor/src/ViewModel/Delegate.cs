@@ -16,7 +16,7 @@ namespace LightMonitor.ViewModel
     /// Sends one frame and waits up to timeOut for recCount frames on recCanId, which come back
     /// through getData.
     /// </summary>
-    public delegate bool RequestDelegata(
+    public delegate bool RequestDelegate(
         CanStruct sendData, int timeOut, uint recCanId, int recCount, ref CanStruct[] getData);
 
     public delegate bool WriteDebug(BmsInfo bmsInfo);

@@ -10,8 +10,8 @@ namespace LightMonitor.ViewModel
         private System.Windows.Forms.Button buttonSetQmax;
         private System.Windows.Forms.TextBox textBoxCycleNum;
         private System.Windows.Forms.Button buttonSetCycleCount;
-        private System.Windows.Forms.TextBox textBox1;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.TextBox textBoxBarcode;
+        private System.Windows.Forms.Button buttonBarcode;
 
         /// <summary> 
         /// 清理所有正在使用的资源。
@@ -37,8 +37,8 @@ namespace LightMonitor.ViewModel
             this.buttonSetQmax = new System.Windows.Forms.Button();
             this.textBoxCycleNum = new System.Windows.Forms.TextBox();
             this.buttonSetCycleCount = new System.Windows.Forms.Button();
-            this.textBox1 = new System.Windows.Forms.TextBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.textBoxBarcode = new System.Windows.Forms.TextBox();
+            this.buttonBarcode = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // textBoxQmax
@@ -103,42 +103,42 @@ namespace LightMonitor.ViewModel
             this.buttonSetCycleCount.UseVisualStyleBackColor = false;
             this.buttonSetCycleCount.Click += new System.EventHandler(this.buttonSetCycleNum_Click);
             // 
-            // textBox1
+            // textBoxBarcode
             // 
-            this.textBox1.BackColor = System.Drawing.Color.White;
-            this.textBox1.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
-            this.textBox1.ForeColor = System.Drawing.Color.Black;
-            this.textBox1.Location = new System.Drawing.Point(82, 61);
-            this.textBox1.Margin = new System.Windows.Forms.Padding(4);
-            this.textBox1.Multiline = true;
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(398, 27);
-            this.textBox1.TabIndex = 29;
-            this.textBox1.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
+            this.textBoxBarcode.BackColor = System.Drawing.Color.White;
+            this.textBoxBarcode.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.textBoxBarcode.ForeColor = System.Drawing.Color.Black;
+            this.textBoxBarcode.Location = new System.Drawing.Point(82, 61);
+            this.textBoxBarcode.Margin = new System.Windows.Forms.Padding(4);
+            this.textBoxBarcode.Multiline = true;
+            this.textBoxBarcode.Name = "textBoxBarcode";
+            this.textBoxBarcode.Size = new System.Drawing.Size(398, 27);
+            this.textBoxBarcode.TabIndex = 29;
+            this.textBoxBarcode.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
             // 
-            // button1
+            // buttonBarcode
             // 
-            this.button1.AutoSize = true;
-            this.button1.BackColor = System.Drawing.Color.Transparent;
-            this.button1.FlatAppearance.BorderSize = 0;
-            this.button1.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
-            this.button1.ForeColor = System.Drawing.Color.Black;
-            this.button1.Location = new System.Drawing.Point(509, 61);
-            this.button1.Margin = new System.Windows.Forms.Padding(4);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(108, 27);
-            this.button1.TabIndex = 28;
-            this.button1.Text = "SetBarcode";
-            this.button1.UseVisualStyleBackColor = false;
-            this.button1.Click += new System.EventHandler(this.buttonBarcode_Click);
+            this.buttonBarcode.AutoSize = true;
+            this.buttonBarcode.BackColor = System.Drawing.Color.Transparent;
+            this.buttonBarcode.FlatAppearance.BorderSize = 0;
+            this.buttonBarcode.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.buttonBarcode.ForeColor = System.Drawing.Color.Black;
+            this.buttonBarcode.Location = new System.Drawing.Point(509, 61);
+            this.buttonBarcode.Margin = new System.Windows.Forms.Padding(4);
+            this.buttonBarcode.Name = "buttonBarcode";
+            this.buttonBarcode.Size = new System.Drawing.Size(108, 27);
+            this.buttonBarcode.TabIndex = 28;
+            this.buttonBarcode.Text = "SetBarcode";
+            this.buttonBarcode.UseVisualStyleBackColor = false;
+            this.buttonBarcode.Click += new System.EventHandler(this.buttonBarcode_Click);
             // 
             // ModuleCustom
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 17F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.Transparent;
-            this.Controls.Add(this.textBox1);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.textBoxBarcode);
+            this.Controls.Add(this.buttonBarcode);
             this.Controls.Add(this.textBoxCycleNum);
             this.Controls.Add(this.buttonSetCycleCount);
             this.Controls.Add(this.textBoxQmax);

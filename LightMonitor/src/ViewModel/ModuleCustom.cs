@@ -55,8 +55,7 @@ namespace LightMonitor.ViewModel
             bytes[5] = (byte)(crc);
             bytes[6] = (byte)((cmd & 0xff00) >> 8);
             bytes[7] = (byte)(cmd);
-            CanStruct req = new CanStruct { Id = canId, Data = bytes };
-            return req;
+            return new CanStruct { Id = canId, Data = bytes };
         }
         private CanStruct BuildWriteData(byte[] packet,uint canId)
         {
@@ -98,21 +97,21 @@ namespace LightMonitor.ViewModel
 
         private void buttonSetCycleNum_Click(object sender, EventArgs e)
         {
-            uint cylceNum;
-            if (!uint.TryParse(textBoxCycleNum.Text, out cylceNum))
+            uint cycleNum;
+            if (!uint.TryParse(textBoxCycleNum.Text, out cycleNum))
             {
                 MessageBox.Show("Input RSOC error!");
                 return;
             }
             // The bytes are reversed the same way as the capacity, so the packet goes out high
             // byte first.
-            uint cylceNumSwap = Helper.ReverseBytes32(cylceNum);
-            byte[] packet = BitConverter.GetBytes(cylceNumSwap);
+            uint cycleNumSwap = Helper.ReverseBytes32(cycleNum);
+            byte[] packet = BitConverter.GetBytes(cycleNumSwap);
             bool result = Write(0x07, 0x18800000, 0x18A00000, 2000, packet);
-            // A second write with command 0x04 sends the value 640 as two high-first bytes. The
-            // message below shows success only when both writes succeeded.
-            ushort dmf = Helper.ReverseBytes16(640);
-            packet = BitConverter.GetBytes(dmf);
+            // A second write with command 0x04, as Set Capacity, sends Qmax 640 (64.0 in tenths) as
+            // two high-first bytes. The message below shows success only when both writes succeeded.
+            ushort qmax = Helper.ReverseBytes16(640);
+            packet = BitConverter.GetBytes(qmax);
             result &= Write(0x04, 0x18800000, 0x18A00000, 2000, packet);
             string info = result ? "Succeed" : "failed";
             MessageBox.Show("Set CycleNum " + info);
@@ -126,7 +125,7 @@ namespace LightMonitor.ViewModel
                 MessageBox.Show("Set Barcode failed");
                 return;
             }
-            string barcode = textBox1.Text;
+            string barcode = textBoxBarcode.Text;
             Data.FirstOrDefault(p => p.Name == "Barcode").Value =barcode;
             if (barcode.Length < 22)
             {

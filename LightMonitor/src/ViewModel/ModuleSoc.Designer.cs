@@ -6,7 +6,7 @@ namespace LightMonitor.ViewModel
         /// 必需的设计器变量。
         /// </summary>
         private System.ComponentModel.IContainer components = null;
-        private System.Windows.Forms.Button button4ClearPartSOC;
+        private System.Windows.Forms.Button buttonClearPartSOC;
         private System.Windows.Forms.Button buttonClearAllSOC;
         private System.Windows.Forms.Button buttonSetRSOC;
         private System.Windows.Forms.Button buttonSetASOC;
@@ -38,7 +38,7 @@ namespace LightMonitor.ViewModel
         /// </summary>
         private void InitializeComponent()
         {
-            this.button4ClearPartSOC = new System.Windows.Forms.Button();
+            this.buttonClearPartSOC = new System.Windows.Forms.Button();
             this.buttonClearAllSOC = new System.Windows.Forms.Button();
             this.buttonSetRSOC = new System.Windows.Forms.Button();
             this.buttonSetASOC = new System.Windows.Forms.Button();
@@ -50,21 +50,21 @@ namespace LightMonitor.ViewModel
             this.buttonSetCycleNum = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
-            // button4ClearPartSOC
+            // buttonClearPartSOC
             // 
-            this.button4ClearPartSOC.AutoSize = true;
-            this.button4ClearPartSOC.BackColor = System.Drawing.Color.Transparent;
-            this.button4ClearPartSOC.FlatAppearance.BorderSize = 0;
-            this.button4ClearPartSOC.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
-            this.button4ClearPartSOC.ForeColor = System.Drawing.Color.Black;
-            this.button4ClearPartSOC.Location = new System.Drawing.Point(36, 105);
-            this.button4ClearPartSOC.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
-            this.button4ClearPartSOC.Name = "button4ClearPartSOC";
-            this.button4ClearPartSOC.Size = new System.Drawing.Size(114, 30);
-            this.button4ClearPartSOC.TabIndex = 11;
-            this.button4ClearPartSOC.Text = "ClearPartSOC";
-            this.button4ClearPartSOC.UseVisualStyleBackColor = false;
-            this.button4ClearPartSOC.Click += new System.EventHandler(this.button4ClearPartSOC_Click);
+            this.buttonClearPartSOC.AutoSize = true;
+            this.buttonClearPartSOC.BackColor = System.Drawing.Color.Transparent;
+            this.buttonClearPartSOC.FlatAppearance.BorderSize = 0;
+            this.buttonClearPartSOC.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
+            this.buttonClearPartSOC.ForeColor = System.Drawing.Color.Black;
+            this.buttonClearPartSOC.Location = new System.Drawing.Point(36, 105);
+            this.buttonClearPartSOC.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
+            this.buttonClearPartSOC.Name = "buttonClearPartSOC";
+            this.buttonClearPartSOC.Size = new System.Drawing.Size(114, 30);
+            this.buttonClearPartSOC.TabIndex = 11;
+            this.buttonClearPartSOC.Text = "ClearPartSOC";
+            this.buttonClearPartSOC.UseVisualStyleBackColor = false;
+            this.buttonClearPartSOC.Click += new System.EventHandler(this.buttonClearPartSOC_Click);
             // 
             // buttonClearAllSOC
             // 
@@ -208,7 +208,7 @@ namespace LightMonitor.ViewModel
             this.Controls.Add(this.buttonSetQmax);
             this.Controls.Add(this.buttonSetASOC);
             this.Controls.Add(this.buttonSetRSOC);
-            this.Controls.Add(this.button4ClearPartSOC);
+            this.Controls.Add(this.buttonClearPartSOC);
             this.Controls.Add(this.buttonClearAllSOC);
             this.Font = new System.Drawing.Font("微软雅黑", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             this.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(122)))), ((int)(((byte)(224)))));

@@ -9,7 +9,7 @@ namespace LightMonitor.ViewModel
 {
     public partial class ModuleSoc : UserControl
     {
-        public RequestDelegata Request;
+        public RequestDelegate Request;
 
         public ModuleSoc()
         {
@@ -17,7 +17,7 @@ namespace LightMonitor.ViewModel
             Helper.SetAllButtonDynamicEffect(this);
         }
 
-        private void button4ClearPartSOC_Click(object sender, EventArgs e)
+        private void buttonClearPartSOC_Click(object sender, EventArgs e)
         {
             var packet = new byte[] { 0x00, 0xFF };
             Write(0x0001, 0x18880000, 0x18A80000, 2000, packet);
@@ -75,12 +75,11 @@ namespace LightMonitor.ViewModel
             data[5] = (byte)(crc & 0x00FF);
             data[6] = (byte)((cmd & 0xFF00) >> 8);
             data[7] = (byte)(cmd & 0x00FF);
-            var canStruct = new CanStruct()
+            return new CanStruct()
             {
                 Id = canId,
                 Data = data
             };
-            return canStruct;
         }
 
         /// <summary>
@@ -163,9 +162,8 @@ namespace LightMonitor.ViewModel
             }
             ushort data = Helper.ReverseBytes16(value);
             byte[] packet = BitConverter.GetBytes(data);
-            // These are the same ids as the other writes, in decimal: 411566080 is 0x18880000 and
-            // 413663232 is 0x18A80000. Cycle count is sent unscaled.
-            Write(5, 411566080, 413663232, 2000, packet);
+            // Cycle count is sent unscaled.
+            Write(0x0005, 0x18880000, 0x18A80000, 2000, packet);
         }
     }
 }

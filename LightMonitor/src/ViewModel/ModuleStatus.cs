@@ -50,7 +50,7 @@ namespace LightMonitor.ViewModel
 
                 };
 
-                labelStatus.MyEvent += DoubleClickExpand;
+                labelStatus.LabelDoubleClick += DoubleClickExpand;
                 flowLayoutPanel1.Controls.Add(labelStatus);
                 LabelStatuses.Add(labelStatus);
             }
@@ -90,7 +90,7 @@ namespace LightMonitor.ViewModel
             };
             // On closing, the panel is put back into this control so it is visible here again and
             // can be expanded anew.
-            form.Closing += (e, g) =>
+            form.Closing += (sender, args) =>
             {
                 Controls.Add(flowLayoutPanel1);
                 _isExpand = false;

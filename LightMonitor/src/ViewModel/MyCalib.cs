@@ -65,9 +65,9 @@ namespace LightMonitor.ViewModel
             });
         }
 
-        public delegate void CalibButtonClickHander(MyCalib sender, EventArgs e);
+        public delegate void CalibButtonClickHandler(MyCalib sender, EventArgs e);
 
-        public event CalibButtonClickHander CalibButtonClick;
+        public event CalibButtonClickHandler CalibButtonClick;
 
         private void Init(BmsInfo bmsInfo)
         {

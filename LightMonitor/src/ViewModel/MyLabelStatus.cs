@@ -17,7 +17,7 @@ namespace LightMonitor.ViewModel
         private IContainer components = null;
 
         /// <summary>Raised when either label is double-clicked.</summary>
-        public event Action MyEvent;
+        public event Action LabelDoubleClick;
 
         public MyLabelStatus(BmsInfo info)
         {
@@ -38,7 +38,7 @@ namespace LightMonitor.ViewModel
 
         private void label_DoubleClick(object sender, EventArgs e)
         {
-            MyEvent?.Invoke();
+            LabelDoubleClick?.Invoke();
         }
 
         protected override void Dispose(bool disposing)
