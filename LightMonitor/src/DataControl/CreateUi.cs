@@ -41,12 +41,12 @@ namespace LightMonitor.DataControl
 								foreach (var module in group.Value)
 								{
 										//一个模块中的总电压和max，min模块
-										List<List<BmsInfo>> tList = new List<List<BmsInfo>>();
+										List<List<BmsInfo>> moduleReadings = new List<List<BmsInfo>>();
 										//类型
 										foreach (var type in module.Value)
 										{
 												//模块中每种类型中的max，min等模块（其实就是每种类型下的一个子模块）
-												List<BmsInfo> tList2 = new List<BmsInfo>();
+												List<BmsInfo> typeReadings = new List<BmsInfo>();
 												//id
 												foreach (var id in type.Value)
 												{
@@ -55,13 +55,13 @@ namespace LightMonitor.DataControl
 														{
 																// Readings of all ids under one type are flattened
 																// into one list, in id then unit order.
-																tList2.AddRange(baId.Value);
+																typeReadings.AddRange(baId.Value);
 														}
 												}
-												tList.Add(tList2);
+												moduleReadings.Add(typeReadings);
 										}
 										//加载一个控件，传入各个模块中的数据
-										userControlDic[group.Key].Add(module.Key, new ModuleListGrid(tList)
+										userControlDic[group.Key].Add(module.Key, new ModuleListGrid(moduleReadings)
 										{
 												TableName = string.Format("rack{0}", module.Key)
 										});
@@ -85,28 +85,28 @@ namespace LightMonitor.DataControl
 								foreach (var module in group.Value)
 								{
 										//一个模块中的总电压和max，min模块
-										List<List<BmsInfo>> tList = new List<List<BmsInfo>>();
+										List<List<BmsInfo>> moduleReadings = new List<List<BmsInfo>>();
 										//类型
 										foreach (var type in module.Value)
 										{
 												//模块中每种类型中的max，min等模块（其实就是每种类型下的一个子模块）
-												List<BmsInfo> tList2 = new List<BmsInfo>();
+												List<BmsInfo> typeReadings = new List<BmsInfo>();
 												//id
 												foreach (var id in type.Value)
 												{
 														//每个子模块中的每一个id的list
 														foreach (var baId in id.Value)
 														{
-																tList2.AddRange(baId.Value);
+																typeReadings.AddRange(baId.Value);
 														}
 												}
 												// One inner list per reading type, in the
 												// dictionary's enumeration order; the grid sees
 												// types only by position, so this order must match
 												// the one used by CreateSecond.
-												tList.Add(tList2);
+												moduleReadings.Add(typeReadings);
 												//给界面传值
-												userControlDic[group.Key][module.Key].TData = tList;
+												userControlDic[group.Key][module.Key].TData = moduleReadings;
 												//刷新界面
 												userControlDic[group.Key][module.Key].RefreshData();
 										}

@@ -13,7 +13,7 @@ namespace LightMonitor.UI
 {
     /// <summary>
     /// Main window: opens the adapter named in Config/HardWare.ini, polls the bus through ProgramOs,
-    /// and holds one page per job: monitor, debug groups and calibration, history, SOC, custom, data
+    /// and holds the pages for the monitor, debug groups and calibration, history, SOC, custom, data
     /// migration and firmware upgrade.
     /// </summary>
     public class FormMain : Form
@@ -52,7 +52,7 @@ namespace LightMonitor.UI
             Profile.GetDebugDict(out DebugDict);
             Os.printLog = s => System.Diagnostics.Debug.WriteLine(s);
             Os._reqNewCanData = Protocol.ReadCanStructs;
-            CreateJobPages();
+            CreatePages();
             ReLoadBmsConfig = ReloadBms;
             ReLoadBmsConfig((uint)numericBmu.Value, (uint)numericBcu.Value);
             _refreshTimer.Tick += (s, e) => RefreshMonitor();
@@ -112,7 +112,7 @@ namespace LightMonitor.UI
             Statuses.ForEach(p => p.RefreshData());
         }
 
-        private void CreateJobPages()
+        private void CreatePages()
         {
             Ui.CreateDebug(DebugDict, Debugs);
             foreach (var pair in Debugs)
